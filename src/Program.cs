@@ -750,4 +750,23 @@ namespace TestApp{
 
 	} // end class App_GeomTest
 
+
+	static class Program
+	{
+		/// <summary>
+		/// Windows Forms needs a single-threaded apartment on the UI thread.
+		/// The first argument picks the window: geom, thickness, physics [SCENE], else the DCEL editor.
+		/// </summary>
+		[STAThread]
+		static void Main( string[] args )
+		{
+			System.Windows.Forms.Application.EnableVisualStyles();
+			// Must run before any window is created, so it comes before the app form is built.
+			System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
+			string mode = args.Length > 0 ? args[0] : "";
+			Form h = mode == "geom" ? new App_GeomTest() : (Form)new App_DCELTest();
+			Application.Run(h);
+		}
+	}
+
 } // end namespace

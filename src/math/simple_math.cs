@@ -5,19 +5,7 @@ namespace TestApp.math{
 
 	// simple 2D vector with basic ops
 
-	public struct vec2 {
-		public double x;
-		public double y;
-
-		public vec2( double px, double py ){
-			x = px;
-			y = py;
-		}
-
-		public vec2 Clone(){
-			return new vec2( x, y );
-		}
-
+	public partial class vec2 {
 		public void Reverse(){
 			x *= -1f;
 			y *= -1f;
@@ -28,41 +16,16 @@ namespace TestApp.math{
 		public double SqMag(){
 			return x*x + y*y;
 		}
-		public void Scale( double s ){
-			x *= s;
-			y *= s;
-		}
-		public void Normalize(){
-			double mag = this.Mag();
-			if( mag == 0.0f ){
-				x = 0;
-				y = 0;
-			} else {
-				x /= mag;
-				y /= mag;
-			}
-		}
 		public void Plus( double px, double py ){
 			x += px;
 			y += py;
-		}
-		public void Plus( vec2 p ){
-			x += p.x;
-			y += p.y;
 		}
 		public void Minus( double px, double py ){
 			x -= px;
 			y -= py;
 		}
-		public void Minus( vec2 p ){
-			x -= p.x;
-			y -= p.y;
-		}
 		public double Dot( double px, double py ){
 			return x*px + y*py;
-		}
-		public double Dot( vec2 p ){
-			return x*p.x + y*p.y;
 		}
 		public void MultMatrix2x2( double m00, double m01, double m10, double m11 ){
 			double a = m00*x + m01*y;

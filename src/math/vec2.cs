@@ -6,7 +6,7 @@ namespace TestApp.math
 	/// Mutable 2D vector; Copy, Normalize and Scale change it in place, while other operations
 	/// return new instances.
 	/// </summary>
-	public class vec2
+	public partial class vec2
 	{
 		public double x;
 		public double y;

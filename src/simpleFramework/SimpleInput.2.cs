@@ -6,7 +6,7 @@ using TestApp.math;
 
 namespace TestApp.simpleFramework{
 	// keyboard + mouse input
-	public class SimpleInput {
+	public partial class SimpleInput {
 
 		private Form eventSource;
 
@@ -128,6 +128,8 @@ namespace TestApp.simpleFramework{
 			for( int i=0; i<oldkeys.Length; i++ ){
 				oldkeys[i] = keys[i];
 			}
+
+			TickGravity();
 		}
 
 		public vec2 GetMousePos(){

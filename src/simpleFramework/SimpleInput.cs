@@ -4,44 +4,12 @@ using TestApp.math;
 
 namespace TestApp.simpleFramework
 {
-    public class SimpleInput
+    public partial class SimpleInput
     {
-        Form form;
+        // Set up before the constructor's two Tick() calls read them.
+        vec2 mousePos = new vec2(), mouseDelta = new vec2();
+        vec2 edge0 = new vec2(), edge1 = new vec2(), edgeTranslation = new vec2();
 
-        bool lmValid, lmPressed;
-        vec2 mousePos, mouseDelta;
-        vec2 edge0, edge1, edgeTranslation;
-
-        public SimpleInput(Form _form)
-        {
-            form = _form;
-            // Indexed by KeyValue, so it only works for keys with a code under 256.
-            keytable = new bool[256];
-            form.MouseDown += new MouseEventHandler(form_MouseDown);
-            form.MouseUp += new MouseEventHandler(form_MouseUp);
-            form.KeyDown += new KeyEventHandler(form_KeyDown);
-            form.KeyUp += new KeyEventHandler(form_KeyUp);
-            mousePos = new vec2();
-            mouseDelta = new vec2();
-            edge0 = new vec2();
-            edge1 = new vec2();
-            edgeTranslation = new vec2();
-            // Default gravity points along +y, which is downward on the screen.
-            grav_x = 0; grav_y = 1;
-        }
-
-        public bool IsMousePressed()
-        {
-            return lmValid && lmPressed;
-        }
-        public vec2 GetMousePos()
-        {
-            return new vec2(mousePos);
-        }
-        public vec2 GetMouseVel()
-        {
-            return new vec2(mouseDelta);
-        }
 
         void MakePerp(vec2 a, vec2 b, vec2 into)
         {
@@ -54,19 +22,20 @@ namespace TestApp.simpleFramework
             vec2 mean = a.Plus(b);
             into.x = mean.x * 0.5 + c.x;
             into.y = mean.y * 0.5 + c.y;
-            if (edgeTranslation.Dot(into.Subtract(a)) < 0)
+            if (edgeTranslation.Dot(into.Minus(a)) < 0)
             {
-                into.Negate();
+                into.Reverse();
             }
         }
-        double grav_x, grav_y;
+        // Default gravity points along +y, which is downward on the screen.
+        double grav_x = 0, grav_y = 1;
         double cur_grav_x, cur_grav_y;
         bool gravMono = false;
         /// <summary>
-        /// Call once per frame before reading input. Gravity is reported only while key 19 or keys
+        /// Called by Tick once per frame. Gravity is reported only while key 19 or keys
         /// 91 and 17 together are held; otherwise it is zero.
         /// </summary>
-        public void Tick()
+        void TickGravity()
         {
             gravMono = CapsLock();
             bool s = IsKeyDown(19) || (IsKeyDown(91) && IsKeyDown(17));
@@ -80,8 +49,8 @@ namespace TestApp.simpleFramework
                 cur_grav_x = 0;
                 cur_grav_y = 0;
             }
-            // Nothing below runs without a pressed mouse, so mouseDelta keeps its last value.
-            if (!IsMousePressed()) { return; }
+            // Nothing below runs without a held mouse, so mouseDelta keeps its last value.
+            if (!IsMouseDown()) { return; }
             mousePos = GetMousePos();
             if (gravMono)
             {
@@ -110,48 +79,19 @@ namespace TestApp.simpleFramework
             mouseDelta = GetMouseVel();
         }
 
-        void form_MouseDown(object sender, MouseEventArgs e)
-        {
-            mousePos.x = e.X;
-            mousePos.y = e.Y;
-            // A new press sets the delta to zero, so a grab starts with zero velocity.
-            if (e.Button == MouseButtons.Left)
-            {
-                lmPressed = true;
-                lmValid = true;
-                mouseDelta.Set(0, 0);
-            }
-        }
-        void form_MouseUp(object sender, MouseEventArgs e)
-        {
-            if (e.Button == MouseButtons.Left)
-            {
-                lmPressed = false;
-            }
-        }
-
-        public bool[] keytable;
-        private void form_KeyDown(object sender, KeyEventArgs e)
-        {
-            keytable[e.KeyValue] = true;
-        }
-        private void form_KeyUp(object sender, KeyEventArgs e)
-        {
-            keytable[e.KeyValue] = false;
-        }
 
         public void GetGrav(out double x, out double y)
         {
             x = cur_grav_x;
             y = cur_grav_y;
         }
+        public bool IsKeyDown(Keys k)
+        {
+            return keys[(int)k];
+        }
         public bool IsKeyDown(int k)
         {
-            return keytable[k];
-        }
-        public bool CapsLock()
-        {
-            return Control.IsKeyLocked(Keys.CapsLock);
+            return keys[k];
         }
 
         //some keys...
@@ -175,5 +115,7 @@ namespace TestApp.simpleFramework
         public static int kb_Tilde = 192;
         public static int kb_LeftBrace = 219;
         public static int kb_RightBrace = 221;
+        public const int VK_C = 67, VK_LEFT = 37, VK_RIGHT = 39;
+        public const int ArrowLeft = 37, ArrowRight = 39;
     }
 }

@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 
 namespace TestApp.simpleFramework
 {
-    public class SimpleRenderer
+    public partial class SimpleRenderer
     {
         Graphics gbuffer;
 
@@ -18,6 +18,11 @@ namespace TestApp.simpleFramework
         public SimpleRenderer()
         {
             lineStyle = new Pen(Color.Black, 1);
+
+            // The view of the pixel-free members: world origin at pixel (400, 300), 10 pixels per unit.
+            SetStyle(1, 0, 0, 0, 1);
+            brush = new SolidBrush(col2);
+            SetView(0, 0, 10, 0, 400, 300);
         }
 
 
@@ -34,6 +39,11 @@ namespace TestApp.simpleFramework
             // disposed.
             lineStyle = new Pen(c, (float)wid);
             fillStyle = new SolidBrush(c);
+            col1 = Color.FromArgb(255, 255, 255);
+            col2 = Color.FromArgb(r, g, b);
+            col1a = Color.FromArgb(0, 255, 255, 255);
+            col2a = c;
+            thicc = (float)wid;
         }
 
 
@@ -41,7 +51,7 @@ namespace TestApp.simpleFramework
         /// Only stores the Graphics for the draw calls; it does not clear it, and drawing before
         /// the first call fails on a null gbuffer.
         /// </summary>
-        public void Clear(Graphics g) { gbuffer = g;  }
+        public void Clear(Graphics g) { gbuffer = g; lastUsedGraph = g; }
 
 
         public void DrawFrame(double in_x, double in_y, double rot, double r)

@@ -1,5 +1,4 @@
 using TestApp.math;
-using TestApp.library;
 using TestApp.simulation.collision;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.collision.collisionshape;

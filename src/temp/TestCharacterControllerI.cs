@@ -11,7 +11,6 @@ using TestApp.simulation.collision.queryresults;
 using TestApp.simulation.dynamics;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics.constraint;
-using TestApp.simulation.dynamics.constraint.lagrange;
 using TestApp.simulation.dynamics.constraint.configurationofdof;
 using TestApp.simulation.dynamics.constraint.configurationtarget;
 using TestApp.simulation.dynamics.dof;

@@ -7,7 +7,6 @@ using TestApp.simulation.dynamics;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.dynamics.constraint;
-using TestApp.simulation.dynamics.constraint.configuration1d;
 using TestApp.simulation.dynamics.constraint.configurationofdof;
 using TestApp.simulation.dynamics.constraint.configurationtarget;
 using TestApp.simulation.dynamics.constraint.configurationtarget.region1d;

@@ -1,4 +1,3 @@
-using TestApp.interchange;
 using TestApp.simulation.collision;
 using TestApp.simulation.collision.collisionshape;
 using TestApp.simulation.collision.geometryfeature;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TestApp.simpleFramework;
 using TestApp.editor.ExportedData;
 using TestApp.math;
-using TestApp.general;
 
 namespace TestApp.editor.DCEL{
 	/* A 2D, piecewise-quadratic DCEL. all edges are convex quadratic arcs from vertex to vertex.

@@ -6,7 +6,6 @@ using TestApp.math;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.dynamics.constraint;
-using TestApp.simulation.dynamics.constraint.lagrange;
 using TestApp.simulation.dynamics.constraint.configurationofdof;
 using TestApp.simulation.dynamics.constraint.configurationtarget;
 using TestApp.simpleFramework;

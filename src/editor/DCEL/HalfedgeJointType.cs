@@ -1,5 +1,4 @@
 using TestApp.math;
-using TestApp.simulation.dynamics.constraintgeometry.pathsection;
 
 namespace TestApp.editor.DCEL
 {

@@ -5,7 +5,6 @@ using TestApp.editor.DCEL;
 using TestApp.editor.SecretComputation;
 using TestApp.simpleFramework;
 using TestApp.simulation.geomtools;
-using TestApp.simulation.slicing;
 
 namespace TestApp.editor.ExportedData
 {

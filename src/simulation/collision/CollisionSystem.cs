@@ -8,7 +8,6 @@ using TestApp.simulation.collision.queryresults;
 using TestApp.simulation.collision.sweptpolygon;
 using TestApp.simulation.collision.aabb;
 using TestApp.simulation.collision.grid;
-using TestApp.simulation.collision.narrowphase;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics;
 using TestApp.simulation.dynamics.dynrope;

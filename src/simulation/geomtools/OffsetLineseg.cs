@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using TestApp.math;
 using TestApp.simulation.dynamics;
-using TestApp.simulation.geomtools.linesegquery;
 using TestApp.simulation.collision;
 using TestApp.simulation.collision.geometryfeature;
 using TestApp.simulation.geomtools;

@@ -1,5 +1,4 @@
 using TestApp.simpleFramework;
-using TestApp.editor.polygontool;
 using TestApp.math;
 
 //D. axis aligned bounding box, an (xmin,ymin), (xmax,ymax) rectangle aligned with the x and y axis. Standard broad phase shortcut

@@ -3,11 +3,9 @@ using TestApp.simpleFramework;
 using TestApp.math;
 using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.dynamics.constraint;
-using TestApp.simulation.collision.collisiondetection;
 using TestApp.simulation.collision.aabb;
 using TestApp.simulation.collision.collisionshape;
 using TestApp.simulation.collision.sweptpolygon;
-using TestApp.editor.polygontool;
 using TestApp.simulation.dynamics.particle;
 
 namespace TestApp.simulation.dynamics.body

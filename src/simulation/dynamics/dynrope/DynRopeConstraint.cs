@@ -9,7 +9,6 @@ using TestApp.simulation.dynamics.dynrope.dynropenode;
 using TestApp.simulation.dynamics.constraint.configurationofdof;
 using TestApp.simulation.dynamics.constraint.configurationtarget;
 
-using TestApp.simulation.dynamics.constraint.lagrange;
 
 
 namespace TestApp.simulation.dynamics.dynrope {

@@ -3,7 +3,6 @@ using TestApp.simulation.collision.aabb;
 using TestApp.simulation.collision.sweptpolygon;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics.constraint;
-using TestApp.simulation.dynamics.dynrope.dynropenode.dynropenodeposition;
 using TestApp.simulation.dynamics.particle;
 using TestApp.simulation.dynamics.dof;
 using TestApp.simpleFramework;
