@@ -101,6 +101,12 @@ namespace TestApp
                         this.model.ResetModelFromRecord(this.undoStack.Pop());
                     }
                 }
+                // The reset reuses pooled objects, so the selections may point at other elements.
+                this.selectedVert = null;
+                this.selectedSeg = null;
+                this.selectedEdge = null;
+                this.selectedJoint = null;
+                this.selectedEndcap = null;
             }
 
             // toggle edit mode
@@ -854,7 +860,8 @@ namespace TestApp
             modelConstructed.AddModelFromRecord(modelRecord);
 
             // The debug flags are copied over because the rebuilt model starts with its own
-            // values.
+            // values. Joint types are solved only on the rebuilt model, so it draws the labelled
+            // halfedges.
             modelConstructed.DEBUG_DrawJointPointLines = model.DEBUG_DrawJointPointLines;
             modelConstructed.DEBUG_DrawHalfedgeJointFlags = model.DEBUG_DrawHalfedgeJointFlags;
 
@@ -870,7 +877,11 @@ namespace TestApp
             }
             if (drawModelStyle == 0 || drawModelStyle == 2)
             {
-                model.Draw(this.rend, this.editMode == 0, true, drawHalfedgeStyle > 0, true);
+                model.Draw(this.rend, this.editMode == 0, true, drawHalfedgeStyle > 0 && !modelConstructed.DEBUG_DrawHalfedgeJointFlags, true);
+                if (modelConstructed.DEBUG_DrawHalfedgeJointFlags)
+                {
+                    modelConstructed.Draw(this.rend, false, false, true, false);
+                }
             }
 
             if (drawFillStyle == 1)

@@ -33,7 +33,7 @@ namespace TestApp
         int hackyindex;
         bool grabTrigger;
 
-        public App_PhysicsTest()
+        public App_PhysicsTest(string scene)
         {
             //WindowsForm configuration
             Text = "m00t!";
@@ -60,7 +60,7 @@ namespace TestApp
 
             characterList = new List<TestCharacterController>();
             sim = new Metaphysics();
-            sim.LoadTestScene(this);
+            sim.GetType().GetMethod("LoadTestScene" + scene).Invoke(sim, new object[] { this });
 
             Stopwatch watch = Stopwatch.StartNew();
         }
@@ -117,7 +117,7 @@ namespace TestApp
 
             // The simulation only steps while Caps Lock is on or the mouse is held; otherwise the
             // scene is drawn frozen.
-            if (input.CapsLock() || input.IsMousePressed())
+            if (input.CapsLock() || input.IsMouseDown())
             {
                 vec2 mPos = input.GetMousePos();
                 if (input.IsKeyDown(SimpleInput.kb_Z))

@@ -162,11 +162,13 @@ namespace TestApp{
 			// show vertices that are concave
 			if( vertList.Count > 3 ){
 				rend.SetStyle( 1.0, 136, 34, 34, 1.0 );
+				// IsVertConcave holds for the processor's winding; a clockwise outline is read backwards.
+				bool clockwise = CalcPolygonSignedArea( vertList ) > 0;
 				for( int i=0; i<vertList.Count; i++ ){
 					vec2 a = vertList[ ( i-1 + vertList.Count ) % vertList.Count  ];
 					vec2 b = vertList[ ( i ) % vertList.Count ];
 					vec2 c = vertList[ ( i+1 ) % vertList.Count ];
-					if( IsVertConcave( a, b, c ) == 1 ){
+					if( ( clockwise ? IsVertConcave( c, b, a ) : IsVertConcave( a, b, c ) ) == 1 ){
 						rend.DrawAABB( b.x-2, b.x+2, b.y-2, b.y+2 );
 					}
 				}
@@ -764,7 +766,10 @@ namespace TestApp{
 			// Must run before any window is created, so it comes before the app form is built.
 			System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
 			string mode = args.Length > 0 ? args[0] : "";
-			Form h = mode == "geom" ? new App_GeomTest() : (Form)new App_DCELTest();
+			Form h = mode == "geom" ? new App_GeomTest()
+				: mode == "thickness" ? new App_ThicknessSolverTest()
+				: mode == "physics" ? new App_PhysicsTest( args.Length > 1 ? args[1] : "" )
+				: (Form)new App_DCELTest();
 			Application.Run(h);
 		}
 	}

@@ -8,7 +8,7 @@ namespace TestApp.temp
     /// Drives both feet around a closed four-point loop. Each foot's position is a waypoint index
     /// plus a fraction along the segment to the next waypoint.
     /// </summary>
-    public class TestBipedDriver_BlindTrajectory
+    public partial class TestBipedDriver_BlindTrajectory
     {
         private TestController xL;
         private TestController yL;
@@ -51,6 +51,7 @@ namespace TestApp.temp
 
         public void Tick()
         {
+            if (pList == null) { TickTrackers(); return; }
             MoveTargetsForward(speed);
 
             // Linear interpolation along the current segment. With curPL = 0.25 the target is a

@@ -14,12 +14,11 @@ using TestApp.simulation.dynamics.constraint.configurationofdof;
 
 namespace TestApp.temp
 {
-    public class TestBipedDriver_BlindTrajectory
+    public partial class TestBipedDriver_BlindTrajectory
     {
         LocomotionSettings locoSet;
         SERestrictPointToLoc trackerA, trackerB;
         bool verbose;
-        double speed;
         int footLiftState;
 
         public TestBipedDriver_BlindTrajectory(MachineController conA, MachineController conB)
@@ -32,20 +31,11 @@ namespace TestApp.temp
             verbose = false;
         }
 
-        public void SetSpeed(double _s)
-        {
-            speed = _s;
-        }
-        public double GetSpeed()
-        {
-            return speed;
-        }
-
         /// <summary>
         /// Both trackers move forward by the speed each tick. All locks are cleared, then set again
         /// from footLiftState.
         /// </summary>
-        public void Tick()
+        void TickTrackers()
         {
             double s = speed;
             trackerA.l += s; trackerB.l += s;

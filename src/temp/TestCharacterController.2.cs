@@ -7,7 +7,7 @@ namespace TestApp.temp {
  	/// Implementers advance one step per Tick from simulation and input, and render separately
  	/// through Draw.
  	/// </summary>
- 	public interface TestCharacterController {
+ 	public partial interface TestCharacterController {
  		void Tick(Metaphysics sim,SimpleInput input);
 		void Draw(SimpleRenderer rend);
 	}

@@ -7,9 +7,7 @@ using TestApp.simulation;
 
 namespace TestApp.temp
 {
-    public interface TestCharacterController
+    public partial interface TestCharacterController
     {
-        void Tick(Metaphysics sim, SimpleInput input);
-        void Draw(SimpleRenderer rend);
     }
 }

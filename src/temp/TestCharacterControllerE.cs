@@ -184,7 +184,7 @@ namespace TestApp.temp {
 
                     if(spring > 0.0) {   // don't pull us if we would be spring towards too-close
 
-                        Constraint_Pair footMotor = new Constraint_PairDOF_Motor(footDOF_conf, targ_len, motorlimit_neg, motorlimit_pos);
+                        Constraint_PairDOF_Motor footMotor = new Constraint_PairDOF_Motor(footDOF_conf, targ_len, motorlimit_neg, motorlimit_pos);
 
                         dynamicssys.AddTransientConstraint(footMotor);
 
@@ -204,7 +204,7 @@ namespace TestApp.temp {
                     }
 
                     double cur_len_perp = footDOF_conf__perp.CalcCurrentState();
-                    Constraint_Pair footMotor_perp = new Constraint_PairDOF_Motor(footDOF_conf__perp, targ_pos + cur_len_perp, -limit, limit);
+                    Constraint_PairDOF_Motor footMotor_perp = new Constraint_PairDOF_Motor(footDOF_conf__perp, targ_pos + cur_len_perp, -limit, limit);
 
                     dynamicssys.AddTransientConstraint(footMotor_perp);
 

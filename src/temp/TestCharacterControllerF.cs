@@ -150,7 +150,7 @@ namespace TestApp.temp {
                     // past rest, and no motor is added.
                     if (spring > 0.0) {   // don't pull us if we would be spring towards too-close
 
-                        Constraint_Pair footMotor = new Constraint_PairDOF_Motor(
+                        Constraint_PairDOF_Motor footMotor = new Constraint_PairDOF_Motor(
                             footDOF_conf, targ_len, motorlimit_neg, motorlimit_pos
                         );
 
@@ -180,7 +180,7 @@ namespace TestApp.temp {
                     }
 
                     double cur_len2 = cthang_conf.CalcCurrentState();
-                    Constraint_Pair cthang = new Constraint_PairDOF_Motor(cthang_conf, targ2 + cur_len2, -limit2, limit2);
+                    Constraint_PairDOF_Motor cthang = new Constraint_PairDOF_Motor(cthang_conf, targ2 + cur_len2, -limit2, limit2);
 
                     dynamicssys.AddTransientConstraint(cthang);
 

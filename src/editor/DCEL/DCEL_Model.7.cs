@@ -273,7 +273,7 @@ namespace TestApp.editor.DCEL
 				DCEL_Group g = groups[i];
 				// A group is exported only when its reference vertex was selected, and a contour
 				// only when its reference edge was; other groups and contours stay out.
-				if (g.referenceVert.serialID == -2)
+				if (g.referenceVert.serialID >= 0)
 				{
 					g.serialID = curSerialID;
 					groupsSelected.Add(g);
@@ -285,7 +285,7 @@ namespace TestApp.editor.DCEL
 			for (int i = 0; i < contours.Count; i++)
 			{
 				DCEL_Contour c = contours[i];
-				if (c.referenceEdge.serialID == -2)
+				if (c.referenceEdge.serialID >= 0)
 				{
 					c.serialID = curSerialID;
 					contoursSelected.Add(c);

@@ -4,25 +4,6 @@ using TestApp.math;
 namespace TestApp.editor.DCEL{
 	//--------------------------------------------------------------------------------------------//
 
-	public class DCEL_Object_Base {
-		public int ID;
-		public object userData;
-		public DCEL_Object_Base(){
-			ID = -1;
-			userData = null;
-		}
-		/// <summary>
-		/// Subclasses reset their own fields and then call this, so ID and userData always end up
-		/// as -1 and null.
-		/// </summary>
-		virtual public void Clear(){
-			// it's null or -1 by default.  each subclass should override to clear other stuff.
-			ID = -1;
-			userData = null;
-		}
-	}
-
-
 	// groups can replace layers, or be collections of non-overlapping layers
 
 	public class DCEL_Group : DCEL_Object_Base {

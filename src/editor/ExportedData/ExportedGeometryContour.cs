@@ -7,7 +7,7 @@ namespace TestApp.editor.ExportedData
     /// Holds a run of numPoints points in the owning group's point list. Typeflag is 0 for regular,
     /// 1 for filled and -1 for border.
     /// </summary>
-    public class ExportedGeometryContour
+    public partial class ExportedGeometryContour
     {
         public int startingIndex;
         public int numPoints;

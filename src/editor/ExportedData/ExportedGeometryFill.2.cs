@@ -6,15 +6,7 @@ namespace TestApp.editor.ExportedData
     /// <summary>
     /// A range of triangles beginning at startingIndex, holding numTris entries.
     /// </summary>
-    public struct ExportedGeometryFill
+    public partial class ExportedGeometryFill
     {
-        public int startingIndex;
-        public int numTris;
-
-        public ExportedGeometryFill(int startIndex, int triCount)
-        {
-            startingIndex = startIndex;
-            numTris = triCount;
-        }
     }
 }

@@ -4,7 +4,7 @@ using TestApp.editor.DCEL;
 namespace TestApp.editor.ExportedData
 {
     //stores an arbitrary set of IndexedTriangle
-    public class ExportedGeometryFill
+    public partial class ExportedGeometryFill
     {
         public int startingIndex;
         public int numTris;

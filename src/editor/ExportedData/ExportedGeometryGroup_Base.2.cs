@@ -8,7 +8,7 @@ namespace TestApp.editor.ExportedData {
     /// The contour and fill fields give a first index plus a count into shared arrays; -1 means
     /// unset.
     /// </summary>
-    public abstract class ExportedGeometryGroup_Base {
+    public abstract partial class ExportedGeometryGroup_Base {
         // geometry
         public List<vec2> pointList;
 

@@ -9,16 +9,8 @@ namespace TestApp.editor.ExportedData
     /// Shared layout of an exported group: its own points, plus index ranges into the shared
     /// contour and fill lists of ExportedGeometry.
     /// </summary>
-    public class ExportedGeometryGroup_Base
+    public partial class ExportedGeometryGroup_Base
     {
-        public List<vec2> pointList;
-
-        public int startingContourIndex;
-        public int numContours;
-
-        public int startingFillIndex;
-        public int numFills;
-
         public ExportedGeometryGroup_Base(List<vec2> pList, int startC, int cNum, int startF, int fNum)
         {
             pointList = pList;

@@ -5,7 +5,7 @@ namespace TestApp.editor.ExportedData {
     /// <summary>
     /// A value of -1 in mass and momentOfInertia means the value has not been set.
     /// </summary>
-    public class ExportedGeometryGroup_Dynamic : ExportedGeometryGroup_Base {
+    public partial class ExportedGeometryGroup_Dynamic : ExportedGeometryGroup_Base {
         // geometry
         public double mass;
         public vec2 centerOfMass;

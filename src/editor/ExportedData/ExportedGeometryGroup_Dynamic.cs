@@ -8,13 +8,8 @@ namespace TestApp.editor.ExportedData
     /// <summary>
     /// The centre of mass, mass and MOI are stored precomputed, and here they are only displayed.
     /// </summary>
-    public class ExportedGeometryGroup_Dynamic : ExportedGeometryGroup_Base
+    public partial class ExportedGeometryGroup_Dynamic : ExportedGeometryGroup_Base
     {
-        public int collisionContourIndex;
-        public vec2 centerOfMass;
-        public double mass;
-        public double momentOfInertia;
-
         public ExportedGeometryGroup_Dynamic(List<vec2> pList, int startC, int contourNum, int startF, int fillNum, int colC,
             vec2 _centerOfMass, double _mass, double _momentOfInertia)
             : base(pList, startC, contourNum, startF, fillNum)

@@ -9,10 +9,8 @@ namespace TestApp.editor.ExportedData
     /// collisionContourIndex indexes the shared contourList directly; it is not relative to
     /// startingContourIndex.
     /// </summary>
-    public class ExportedGeometryGroup_Static : ExportedGeometryGroup_Base
+    public partial class ExportedGeometryGroup_Static : ExportedGeometryGroup_Base
     {
-        public int collisionContourIndex;
-
         public ExportedGeometryGroup_Static(List<vec2> pList, int startC, int contourNum, int startF, int fillNum, int colC)
             : base(pList, startC, contourNum, startF, fillNum)
         {

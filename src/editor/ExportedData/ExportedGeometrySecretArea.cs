@@ -5,7 +5,7 @@ namespace TestApp.editor.ExportedData
     /// <summary>
     /// Holds ranges into ExportedGeometry's secret triangle list and secret bridge list.
     /// </summary>
-    public class ExportedGeometrySecretArea
+    public partial class ExportedGeometrySecretArea
     {
         public int startingTriIndex;
         public int numTris;

@@ -29,19 +29,5 @@ namespace TestApp.editor.ExportedData{
 		}
 	}
 
-	// 4 integers that describe the compound data structure
-	public struct ExportedGeometrySecretBridge {
-		public int groupA;
-		public int indexA;
-		public int groupB;
-		public int indexB;
-		public ExportedGeometrySecretBridge( int group0, int index0, int group1, int index1 ){
-			groupA = group0;
-			indexA = index0;
-			groupB = group1;
-			indexB = index1;
-		}
-	}
-
 
 } // end namespace

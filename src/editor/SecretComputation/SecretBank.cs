@@ -28,7 +28,7 @@ namespace TestApp.editor.SecretComputation
         /// The corrector is given the finder's results, and its output is appended. Bridges are
         /// built only after both passes so that every secret exists first.
         /// </summary>
-        public void CreateSecrets(DCEL.DCEL[] geomEditors)
+        public void CreateSecrets(DCEL_Model[] geomEditors)
         {
             SecretFinder alpha = new SecretFinder(geomEditors);
             List<Secret> alphaResult = alpha.GetListOfTriangles();

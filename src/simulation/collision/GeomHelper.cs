@@ -12,6 +12,9 @@ namespace TestApp.simulation.collision
 
         public static double HACKY_FLOAT_EPSILON = 0.000001;
 
+        // Absolute, in world units: a point closer than this to a contour line counts as lying on it.
+        public static double CONTOUR_SELF_INTERSECTION_THRESHOLD = 0.01;
+
         public static uint COLLISIONSHAPE_POLYGON = 1;
 
         public static uint GEOMETRYFEATURE_CIRCLEVERT = 1;

@@ -16,6 +16,7 @@ using TestApp.simulation.dynamics.constraintgeometry.pathdof;
 using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.dynamics.dynrope;
 using TestApp.simulation.dynamics.particle;
+using TestApp.simulation.error;
 
 namespace TestApp.simulation.dynamics {
 	public class DynamicsSystem {
@@ -619,6 +620,22 @@ namespace TestApp.simulation.dynamics {
 
 		public void RegisterRope(DynRope r) {
 			this.ropeList.Add(r);
+		}
+
+		/// <summary>
+		/// Overlaps read off two projections on the axis (nx,ny) alone, with no narrow phase: each
+		/// extreme point of shape whose position along the axis lies inside region's interval.
+		/// </summary>
+		public List<Overlap> GetOverlapsMagically(Projection region,Projection shape,Double nx,Double ny) {
+			List<Overlap> overlaps = new List<Overlap>();
+			vec2[] points = { shape.minPoint, shape.maxPoint };
+			foreach (vec2 p in points) {
+				Double dist = nx*p.x+ny*p.y;
+				if (dist>=region.min && dist<=region.max) {
+					overlaps.Add(new Overlap(p));
+				}
+			}
+			return overlaps;
 		}
 
 		public void Draw(SimpleRenderer rend) {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 using TestApp.math;
 using TestApp.simulation.dynamics;
+using TestApp.simulation.dynamics.body;
+using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.collision;
 using TestApp.simulation.collision.geometryfeature;
 using TestApp.simulation.geomtools;

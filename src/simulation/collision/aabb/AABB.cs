@@ -73,6 +73,47 @@ namespace TestApp.simulation.collision.aabb
             return true;
         }
 
+        /// <summary>
+        /// True if the segment p0-p1 touches the box. The segment is clipped against the x and y
+        /// slabs in turn; it misses when nothing of it is left.
+        /// </summary>
+        public bool IntersectSegment(double p0x, double p0y, double p1x, double p1y)
+        {
+            double tmin = 0;
+            double tmax = 1;
+            double dx = p1x - p0x;
+            double dy = p1y - p0y;
+
+            if (dx == 0)
+            {
+                if (p0x < xmin || p0x > xmax) { return false; }
+            }
+            else
+            {
+                double ta = (xmin - p0x) / dx;
+                double tb = (xmax - p0x) / dx;
+                if (ta > tb) { double tt = ta; ta = tb; tb = tt; }
+                if (ta > tmin) { tmin = ta; }
+                if (tb < tmax) { tmax = tb; }
+                if (tmin > tmax) { return false; }
+            }
+
+            if (dy == 0)
+            {
+                if (p0y < ymin || p0y > ymax) { return false; }
+            }
+            else
+            {
+                double ta = (ymin - p0y) / dy;
+                double tb = (ymax - p0y) / dy;
+                if (ta > tb) { double tt = ta; ta = tb; tb = tt; }
+                if (ta > tmin) { tmin = ta; }
+                if (tb < tmax) { tmax = tb; }
+                if (tmin > tmax) { return false; }
+            }
+            return true;
+        }
+
         public void Draw(SimpleRenderer rend)
         {
             rend.DrawAABB(xmin, xmax, ymin, ymax);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using TestApp.simpleFramework;
 using TestApp.math;
 using TestApp.simulation.dynamics.dof;
@@ -7,6 +8,9 @@ using TestApp.simulation.collision.aabb;
 using TestApp.simulation.collision.collisionshape;
 using TestApp.simulation.collision.sweptpolygon;
 using TestApp.simulation.dynamics.particle;
+using TestApp.simulation.collision.geometryfeature;
+using TestApp.simulation.error;
+using TestApp.simulation.dynamics.momentofmanifold;
 
 namespace TestApp.simulation.dynamics.body
 {
@@ -32,10 +36,42 @@ namespace TestApp.simulation.dynamics.body
             UID = -1;
         }
 
+        /// <summary>
+        /// For bodies that bring their own DOF and shape by overriding the getters; the fields
+        /// stay null.
+        /// </summary>
+        protected Body()
+        {
+            UID = -1;
+        }
+
         public void SetUID(int n) { UID = n; }
-        public DOF GetDOF() { return dof; }
-        public CollisionShape GetCollisionShape() { return poly; }
+        public virtual DOF GetDOF() { return dof; }
+        public virtual CollisionShape GetCollisionShape() { return poly; }
         public SweptPolygon GetSweptShape() { return swept; }
+
+        public virtual int GetMomentOfManifoldIdx() { return 0; }
+        public virtual vec2 GetCenterOfMass() { return dof.GetPos(); }
+        /// <summary>
+        /// Adds this body's moments of manifold to moms; a plain body has none, and index 0.
+        /// </summary>
+        public virtual void GetMomentOfManifolds(List<DynamicConstants> moms) { }
+
+        /// <summary>
+        /// Moves the DOF by the integration deltas for position and angle.
+        /// </summary>
+        public virtual void Apply(integrationstate.IntegrationState dt)
+        {
+            dof.MoveAbsolute(dt.dx, dt.dy, dt.da);
+        }
+
+        /// <summary>
+        /// Puts the world-space geometry at the current pose.
+        /// </summary>
+        public virtual void UpdateGlobalGeometry()
+        {
+            UpdateCollisionGeometry_Static();
+        }
 
         /// <summary>
         /// Builds collision geometry that covers the motion from the solver start pose to a
@@ -89,6 +125,27 @@ namespace TestApp.simulation.dynamics.body
 
                 swept.UpdatePoints(p1, o1);
             }
+        }
+
+        /// <summary>
+        /// Extent of the collision shape along (nx,ny). Only convex vertices are visited, since
+        /// the extreme point of a polygon in any direction is always one of them.
+        /// </summary>
+        public Projection Projection(double nx, double ny)
+        {
+            List<ConvexVert> verts = poly.GetConvexVerts();
+            vec2 pMin = verts[0].GetPos();
+            vec2 pMax = verts[0].GetPos();
+            double min = nx * pMin.x + ny * pMin.y;
+            double max = min;
+            for (int i = 1; i < verts.Count; ++i)
+            {
+                vec2 p = verts[i].GetPos();
+                double dist = nx * p.x + ny * p.y;
+                if (dist < min) { min = dist; pMin = p; }
+                if (dist > max) { max = dist; pMax = p; }
+            }
+            return new Projection(pMin.x, pMin.y, pMax.x, pMax.y, min, max);
         }
 
         public void Draw(SimpleRenderer rend, Boolean drawbounds)

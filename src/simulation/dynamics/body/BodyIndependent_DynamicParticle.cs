@@ -2,8 +2,10 @@ using System.Collections.Generic;
 
 using TestApp.math;
 using TestApp.simulation.collision;
+using TestApp.simulation.collision.collisionshape;
 using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.dynamics.momentofmanifold;
+using TestApp.simulation.dynamics.particle;
 
 namespace TestApp.simulation.dynamics.body
 {

@@ -100,11 +100,11 @@ namespace TestApp.simulation.dynamics.constraint
 		
 		public void UpdateTangentController()
 		{
-			tangent_constraint.PreSolve();
 			if (wasColliding)
 			{
 				tangent_constraint.UpdateController();
 			}
+			tangent_constraint.PreSolve();
 		}
 
 		public void Solve()

@@ -15,10 +15,10 @@ namespace TestApp.simulation.dynamics.constraint
 
 
 
-        ConfigurationOfDOF_Pair_Base dofs;
+        ConfigurationOfDOF dofs;
         ConfigurationTarget targ;
 
-        public Constraint_PairDOF(ConfigurationOfDOF_Pair_Base d, ConfigurationTarget t)
+        public Constraint_PairDOF(ConfigurationOfDOF d, ConfigurationTarget t)
         {
             UID = -1;
             dofs = d;

@@ -1,6 +1,8 @@
 using TestApp.math;
 using TestApp.simpleFramework;
 using TestApp.simulation.dynamics.dof.dofsolverproxy;
+using TestApp.simulation.error;
+using TestApp.simulation.dynamics.solver;
 
 namespace TestApp.simulation.dynamics.dof
 {
@@ -40,6 +42,17 @@ namespace TestApp.simulation.dynamics.dof
 		vec2 GlobalToLocal(double x, double y);
 		vec2 LocalToGlobal_Solver(double x, double y);
 		vec2 GlobalToLocal_Solver(double x, double y);
+		
+		/// <summary>
+		/// Support returns the DOF's point furthest along u; Projection is the DOF's extent
+		/// along (nx,ny).
+		/// </summary>
+		Overlap Support(vec2 u);
+		Projection Projection(double nx, double ny);
+		
+		JMap GetJacMap_Unsafe();
+		double CalcOverlap_FaceAngle();
+		void MoveAbsolute(double dx, double dy, double da);
 		
 		void SetUID(int n);
 		int GetUID();

@@ -2,6 +2,8 @@ using TestApp.simpleFramework;
 using TestApp.math;
 
 using TestApp.simulation.dynamics.dof.dofsolverproxy;
+using TestApp.simulation.error;
+using TestApp.simulation.dynamics.solver;
 
 namespace TestApp.simulation.dynamics.dof
 {
@@ -26,6 +28,24 @@ namespace TestApp.simulation.dynamics.dof
 		public int GetUID()
 		{
 			return UID;
+		}
+		
+		/// <summary>
+		/// min and max come from the support points in -n and +n.
+		/// </summary>
+		public Projection Projection( double nx, double ny )
+		{
+			vec2 pMin = Support( new vec2( -nx, -ny ) ).point;
+			vec2 pMax = Support( new vec2( nx, ny ) ).point;
+			return new Projection( pMin.x, pMin.y, pMax.x, pMax.y, nx*pMin.x + ny*pMin.y, nx*pMax.x + ny*pMax.y );
+		}
+		
+		/// <summary>
+		/// How far the frame's face has turned from angle 0 at the solver pose, wrapped to [-pi, pi].
+		/// </summary>
+		public double CalcOverlap_FaceAngle()
+		{
+			return mathutils.WrapAngle_Shortest( GetOrn_Solver() );
 		}
 		
 		//Abstracts
@@ -72,6 +92,15 @@ namespace TestApp.simulation.dynamics.dof
 		public abstract vec2 GlobalToLocal_Solver( double x, double y );
 		
 		public abstract void Draw( SimpleRenderer rend );
+		
+		public abstract Overlap Support( vec2 u );
+		public abstract JMap GetJacMap_Unsafe();
+		
+		/// <summary>
+		/// Moves the frame by world-space deltas: translation (dx,dy) and rotation da about its
+		/// position.
+		/// </summary>
+		public abstract void MoveAbsolute( double dx, double dy, double da );
 		//-----------------------------------
 		//End abstracts
 	}

@@ -2,6 +2,8 @@ using TestApp.simpleFramework;
 using TestApp.math;
 
 using TestApp.simulation.dynamics.dof.dofsolverproxy;
+using TestApp.simulation.error;
+using TestApp.simulation.dynamics.solver;
 
 namespace TestApp.simulation.dynamics.dof
 {
@@ -153,6 +155,29 @@ namespace TestApp.simulation.dynamics.dof
 			vec2 global = new vec2( x-pos.x, y-pos.y );
 			mat22 rotmat = mat22.BuildRotMatrix( orn );
 			return rotmat.RotToLocal( global );
+		}
+		
+		/// <summary>
+		/// The frame is a single point, so it is its own support in every direction.
+		/// </summary>
+		public override Overlap Support( vec2 u )
+		{
+			return new Overlap( new vec2( pos.x, pos.y ) );
+		}
+		
+		/// <summary>
+		/// Zero: the solver can never move a kinematic frame.
+		/// </summary>
+		public override JMap GetJacMap_Unsafe()
+		{
+			return new JMap( 0.0, 0.0 );
+		}
+		
+		public override void MoveAbsolute( double dx, double dy, double da )
+		{
+			pos.x += dx;
+			pos.y += dy;
+			orn += da;
 		}
 		
 		public override void Draw( SimpleRenderer rend )

@@ -5,6 +5,8 @@ using mathutils = TestApp.math.mathutils;
 using TestApp.simulation.dynamics.particle;
 using TestApp.simulation.dynamics.constraint;
 using TestApp.simulation.dynamics.dof.dofsolverproxy;
+using TestApp.simulation.error;
+using TestApp.simulation.dynamics.solver;
 
 namespace TestApp.simulation.dynamics.dof
 {
@@ -338,6 +340,43 @@ namespace TestApp.simulation.dynamics.dof
 									 p1.t.y + a*stick.y + b*perp.y);
 			
 			return globalPos;
+		}
+		
+		/// <summary>
+		/// The stick is a segment, so its support is whichever particle lies further along u.
+		/// </summary>
+		public override Overlap Support(vec2 u)
+		{
+			var p = (u.Dot(p2.p) > u.Dot(p1.p)) ? p2.p : p1.p;
+			return new Overlap(new vec2(p.x, p.y));
+		}
+		
+		/// <summary>
+		/// The linear part is the inverse of the total mass; it is zero once either particle is
+		/// immovable, since the stick can then only turn about that particle.
+		/// </summary>
+		public override JMap GetJacMap_Unsafe()
+		{
+			var w = (p1.w == 0 || p2.w == 0) ? 0.0 : (p1.w*p2.w)/(p1.w + p2.w);
+			return new JMap(w, w);
+		}
+		
+		/// <summary>
+		/// Rotates both particles' current positions by da about the centre, then shifts them by
+		/// (dx,dy). Trial positions and velocities are left alone.
+		/// </summary>
+		public override void MoveAbsolute(double dx, double dy, double da)
+		{
+			var centre = GetPos();
+			var rotmat = mat22.BuildRotMatrix(da);
+			
+			var r1 = rotmat.RotToGlobal(centre.To(p1.p));
+			var r2 = rotmat.RotToGlobal(centre.To(p2.p));
+			
+			p1.p.x = centre.x + dx + r1.x;
+			p1.p.y = centre.y + dy + r1.y;
+			p2.p.x = centre.x + dx + r2.x;
+			p2.p.y = centre.y + dy + r2.y;
 		}
 		
 		public override void Draw(SimpleRenderer rend)

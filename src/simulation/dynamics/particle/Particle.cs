@@ -42,6 +42,14 @@ namespace TestApp.simulation.dynamics.particle
             }
         }
 
+        /// <summary>
+        /// A particle at the origin.
+        /// </summary>
+        public Particle(double mass)
+            : this(0, 0, mass)
+        {
+        }
+
         public void SetUID(int n)
         {
             UID = n;

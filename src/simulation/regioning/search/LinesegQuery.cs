@@ -4,6 +4,8 @@ using TestApp.math;
 using TestApp.simpleFramework;
 using TestApp.simulation.regioning.traversal;
 using TestApp.simulation.collision;
+using TestApp.simulation.collision.aabb;
+using TestApp.simulation.collision.geometryfeature;
 using TestApp.simulation.regioning.regionstruct;
 using TestApp.simulation.geomtools;
 

@@ -5,7 +5,7 @@ using TestApp.simulation.dynamics.solver;
 
 namespace TestApp.simulation.dynamics.constraint.frame
 {
-    public class AngularFreedom : Constraint
+    public class AngularFreedom : Constraint_Base
     {
         DOF dof;
         double limit;
