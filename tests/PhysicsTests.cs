@@ -11,6 +11,8 @@ using TestApp.simulation;
 using TestApp.simulation.collision.collisionshape;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics.constraint;
+using TestApp.simulation.dynamics.constraint.frictionconstraint;
+using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.dynamics.constraint.configurationofdof;
 using TestApp.simulation.dynamics.constraint.configurationtarget;
 using TestApp.simulation.dynamics.constraint.configurationtarget.region1d;
@@ -262,6 +264,19 @@ namespace TestApp.Tests
 			Assert.True( slid > x0 + 15 );
 			Tick( sim, 200 );
 			Assert.Equal( slid, Pos( box ).x, 1 );
+		}
+
+		[Fact]
+		public void FrictionReanchorsAfterASlip(){
+			var dofs = new ConfigurationOfDOF_Distance_Directed( new DOF_Kinematic( 0, 0, 0 ), new DOF_Kinematic( 5, 0, 0 ), 0, 0, 0, 0, 1, 0 );
+			var friction = new FrictionConstraint_Stationary( dofs );
+			var contact = new CollisionConstraint( null, null, null, null, friction );
+			BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+			typeof( CollisionConstraint ).GetField( "wasColliding", f ).SetValue( contact, true );
+			typeof( FrictionConstraint_Stationary ).GetField( "isSlipping", f ).SetValue( friction, true );
+			typeof( FrictionConstraint_Stationary ).GetField( "motor_targ", f ).SetValue( friction, 100.0 );
+			contact.UpdateTangentController();
+			Assert.Equal( dofs.CalcCurrentState(), (double)Get( friction, "motor_targ" ) );
 		}
 
 		[Fact]
