@@ -1,13 +1,14 @@
-using TestApp.math;
-using TestApp.simulation.collision;
-using TestApp.simulation.dynamics.body;
-using TestApp.simulation.collision.collisionshape;
-using TestApp.simpleFramework;
-using TestApp.simulation;
-
-namespace TestApp.temp
-{
-    public partial interface TestCharacterController
-    {
-    }
-}
+namespace TestApp.temp {
+	
+	using TestApp.simulation;
+	using TestApp.simpleFramework;
+	
+ 	/// <summary>
+ 	/// Implementers advance one step per Tick from simulation and input, and render separately
+ 	/// through Draw.
+ 	/// </summary>
+ 	public interface TestCharacterController {
+ 		void Tick(Metaphysics sim,SimpleInput input);
+		void Draw(SimpleRenderer rend);
+	}
+ }
