@@ -16,7 +16,7 @@ namespace TestApp.editor.SecretComputation
         public List<ExportedGeometrySecretBridge> bridgeList;
 
         /// <summary>
-        /// One path a bridge: the bridge's start, where it lands, and the centre of the area's
+        /// One path per bridge: the bridge's start, where it lands, and the centre of the area's
         /// triangle closest to the landing.
         /// </summary>
         public List<List<vec2>> pathList;
