@@ -1,14 +1,16 @@
-namespace TestApp.temp {
-	
-	using TestApp.simulation;
-	using TestApp.simpleFramework;
-	
- 	/// <summary>
- 	/// Implementers advance one step per Tick from simulation and input, and render separately
- 	/// through Draw.
- 	/// </summary>
- 	public interface TestCharacterController {
- 		void Tick(Metaphysics sim,SimpleInput input);
-		void Draw(SimpleRenderer rend);
-	}
- }
+using TestApp.math;
+using TestApp.library;
+using TestApp.simulation.collision;
+using TestApp.simulation.dynamics.body;
+using TestApp.simulation.collision.collisionshape;
+using TestApp.simpleFramework;
+using TestApp.simulation;
+
+namespace TestApp.temp
+{
+    public interface TestCharacterController
+    {
+        void Tick(Metaphysics sim, SimpleInput input);
+        void Draw(SimpleRenderer rend);
+    }
+}
