@@ -403,6 +403,25 @@ namespace TestApp.Tests
 			Assert.Equal( grey, b.GetPixel( 192, 150 ).ToArgb() );
 			Assert.Equal( grey, b.GetPixel( 150, 192 ).ToArgb() );
 			Assert.Equal( grey, b.GetPixel( 108, 150 ).ToArgb() );
+
+			// a hexagon of radius 50: its 120 degree corners stay 8 inside, at radius 50 - 8 / cos 30 (about 40.8)
+			m = new DCEL_Model();
+			DCEL_Lineseg first = m.CreateLineseg_Loose( 200, 150, 175, 150 + 25 * Math.Sqrt( 3 ) );
+			DCEL_Lineseg s = m.CreateLineseg_Append( 125, 150 + 25 * Math.Sqrt( 3 ), m.GetLinesegEndVert( first ) );
+			for( int i=3; i<6; i++ ){
+				s = m.CreateLineseg_Append( 150 + 50 * Math.Cos( i * Math.PI / 3 ), 150 + 50 * Math.Sin( i * Math.PI / 3 ), m.GetLinesegStartVert( s ) );
+			}
+			m.CreateLineseg_Join( m.GetLinesegStartVert( s ), m.GetLinesegStartVert( first ) );
+			csg = new ContourGenerationTestCSG( m.GetLinesegRightEdge( first ) );
+			Assert.Equal( 1, csg.BatchProcess() );
+			b = new Bitmap( 300, 300 );
+			csg.Draw( Renderer( b ) );
+			Assert.Equal( grey, b.GetPixel( 150, 150 + 35 ).ToArgb() );
+			for( int x=0; x<300; x++ ){
+				for( int y=0; y<300; y++ ){
+					if( b.GetPixel( x, y ).ToArgb() == grey ){ Assert.True( Math.Sqrt( ( x - 150 ) * ( x - 150 ) + ( y - 150 ) * ( y - 150 ) ) < 42 ); }
+				}
+			}
 		}
 
 		[Fact]
@@ -525,24 +544,33 @@ namespace TestApp.Tests
 
 		[Fact]
 		public void BridgesMakeASecretAreaBetweenTwoGroups(){
-			Bitmap b = new Bitmap( 10, 10 );
-			DCEL_Model m = new DCEL_Model();
-			AddFloor( m );
-			AddU( m );
-			Bridge( m );
-			ExportedGeometry g = m.GenerateExportedGeometry( Renderer( b ) );
-			ExportedGeometrySecretArea a = Assert.Single( g.secretAreaList );
-			Assert.Equal( 2, a.numBridges );
-			double area = 0;
-			for( int i=0; i<a.numTris; i++ ){
-				HeteroIndexedTriangle t = g.secretTriList[a.startingTriIndex + i];
-				vec2 p0 = g.groupList[t.g0].pointList[t.i0];
-				area += Math.Abs( p0.To( g.groupList[t.g1].pointList[t.i1] ).PerpDot( p0.To( g.groupList[t.g2].pointList[t.i2] ) ) ) / 2;
+			// the bridges land on the floor segment, then on floor vertices under them
+			foreach( bool onVerts in new[]{ false, true } ){
+				Bitmap b = new Bitmap( 10, 10 );
+				DCEL_Model m = new DCEL_Model();
+				if( onVerts ){
+					DCEL_Lineseg f = m.CreateLineseg_Loose( 100, 300, 200, 300 );
+					f = m.CreateLineseg_Append( 300, 300, m.GetLinesegEndVert( f ) );
+					m.CreateLineseg_Append( 500, 300, m.GetLinesegStartVert( f ) );
+				}else{
+					AddFloor( m );
+				}
+				AddU( m );
+				Bridge( m );
+				ExportedGeometry g = m.GenerateExportedGeometry( Renderer( b ) );
+				ExportedGeometrySecretArea a = Assert.Single( g.secretAreaList );
+				Assert.Equal( 2, a.numBridges );
+				double area = 0;
+				for( int i=0; i<a.numTris; i++ ){
+					HeteroIndexedTriangle t = g.secretTriList[a.startingTriIndex + i];
+					vec2 p0 = g.groupList[t.g0].pointList[t.i0];
+					area += Math.Abs( p0.To( g.groupList[t.g1].pointList[t.i1] ).PerpDot( p0.To( g.groupList[t.g2].pointList[t.i2] ) ) ) / 2;
+				}
+				// inside the U, down to the floor: 96 wide, 93.5 high
+				Assert.Equal( 96 * 93.5, area, 6 );
+				ExportedGeometrySecretBridge br = g.secretBridgeList[a.startingBridgeIndex];
+				Assert.NotEqual( br.groupA, br.groupB );
 			}
-			// inside the U, down to the floor: 96 wide, 93.5 high
-			Assert.Equal( 96 * 93.5, area, 6 );
-			ExportedGeometrySecretBridge br = g.secretBridgeList[a.startingBridgeIndex];
-			Assert.NotEqual( br.groupA, br.groupB );
 		}
 	}
 }

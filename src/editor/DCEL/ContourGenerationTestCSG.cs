@@ -164,7 +164,7 @@ namespace TestApp.editor.DCEL
                     else
                     {
 
-                        InflatedSurfaceIntersectionPoint intersection = IntersectLineLine(prevOffsetHigh, prevDir, offsetLow, nextDir);
+                        InflatedSurfaceIntersectionPoint intersection = IntersectLineLine(prevPrevOffsetHigh, prevDir, offsetLow, nextDir);
                         vec2 intersectionPos = new vec2(intersection.x, intersection.y);
 
                         //need to make sure that the intersection position does not go over the 90-degree threshold
@@ -227,7 +227,7 @@ namespace TestApp.editor.DCEL
                             }
                             else if (dotProd > 0 && (intersection.isParallel || intersection.t0 < something || intersection.t1 < something))
                             {
-                                vec2 p0 = new vec2((prevOffsetHigh.x + (something * prevDir.x)), (prevOffsetHigh.y + (something * prevDir.y)));
+                                vec2 p0 = new vec2((prevPrevOffsetHigh.x + (something * prevDir.x)), (prevPrevOffsetHigh.y + (something * prevDir.y)));
                                 vec2 p1 = new vec2((offsetLow.x + (something * nextDir.x)), (offsetLow.y + (something * nextDir.y)));
                                 AddRawVertex(p0, true);
                                 AddRawVertex(p1, true);                            

@@ -287,11 +287,12 @@ namespace TestApp.editor.DCEL
 
 			double dotVal = prevVec.Dot(currVec);
 			double plusDot90Val = currVec.Perp().Dot(prevVec);
-			// Edges under 0.01 of perpendicular component are treated as collinear; there,
-			// thickness difference under 0.1 decides colinear versus thickness_bevel.
+			// Edges under 0.01 of perpendicular component are near parallel: one that runs back
+			// along the previous edge is an error, else a thickness difference under 0.1 decides
+			// colinear versus thickness_bevel.
 			if (Math.Abs(plusDot90Val) < 0.01) {
 				//need special case/ colinear can get confused with a bevel here!!
-				if (Math.Abs(dotVal) < 0.0) {
+				if (dotVal < 0.0) {
 					Console.WriteLine("WARNING!! DCEL_Model.GetJointType() quit on a sharp corner!: " + dotVal + "," + plusDot90Val + " .. " + curr.UID);
 					return HalfedgeJointType.error;
 				}

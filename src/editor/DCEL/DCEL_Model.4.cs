@@ -108,10 +108,11 @@ namespace TestApp.editor.DCEL{
 							savedBridge.inCompositeID = -3;
 							savedBridge.outCompositeID = -3;
 						}else{
-							// Extends the bridge direction through the target vertex. The closest
+							// The bridge vertex's halfedge runs back into its own segment, so this
+							// steps from the target vertex toward the bridge. The closest
 							// clockwise halfedge from that point picks the wedge the bridge
-							// enters, and its twin and twin.next are the edges in and out of that
-							// vertex.
+							// enters, as for a new segment, and its twin and twin.next are the
+							// edges in and out of that vertex.
 							vec2 bridgeDir = GetHalfedgeVector(bridge.vert.halfedge);
 							vec2 straightPos = vert.pos.Plus(bridgeDir);
 
@@ -783,7 +784,7 @@ namespace TestApp.editor.DCEL{
 			double perpdot = curDir.Perp().Dot(prevDir);//*positive or negative corner, 0.0 = nearly parallel edge case
 
 			if(Math.Abs(perpdot) < 0.01){//*angle is valid: but is it colinear, or backwards?
-				if(Math.Abs(dot)<0.0){//close to 180 coinciding edges: illegal joint for sampling math. 
+				if(dot<0.0){//close to 180 coinciding edges: illegal joint for sampling math. 
 					System.Console.WriteLine("WARNING!! DCEL_Model.SolveThicknessHelper_ClassifyAndSetJointType() quit on a sharp corner!: "+dot+","+perpdot+" .. "+curEdge.UID);
 					
 				}else if( Math.Abs(prevThickness-curThickness) < 0.1){//1. the joint is colinear - which has no leverage (collapses to 0, a colosal behavioral waste)
