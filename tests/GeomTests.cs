@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using TestApp.math;
+using TestApp.simpleFramework;
 using Xunit;
 
 namespace TestApp.Tests
@@ -128,6 +129,22 @@ namespace TestApp.Tests
 			Assert.True( input.IsKeyReleased( (byte)Keys.Left ) && !input.IsKeyDown( 37 ) );
 			input.Tick();
 			Assert.False( input.IsMouseReleased() );
+		}
+
+		[Fact]
+		public void FillDoubleSquareFillsOnlyTheBandBetweenItsSquares(){
+			Bitmap b = new Bitmap( 800, 600 );
+			SimpleRenderer r = new SimpleRenderer();
+			r.Clear( Graphics.FromImage( b ) );
+			r.SetStyle( 1, 255, 0, 0, 1 );
+			// the view maps the unit to 10 pixels about (400, 300): the band lies between 380..420 and 390..410
+			r.FillDoubleSquare( -2, -2, 2, 2, -1, -1, 1, 1 );
+			Assert.True( b.GetPixel( 400, 285 ).A > 0 && b.GetPixel( 400, 315 ).A > 0 && b.GetPixel( 385, 300 ).A > 0 && b.GetPixel( 415, 300 ).A > 0 );
+			for( int x=250; x<550; x++ ){
+				for( int y=150; y<450; y++ ){
+					if( x < 379 || x > 421 || y < 279 || y > 321 ){ Assert.Equal( 0, b.GetPixel( x, y ).A ); }
+				}
+			}
 		}
 	}
 }

@@ -18,11 +18,12 @@ namespace TestApp.simpleFramework
         }
         void MakeInward(vec2 a, vec2 b, vec2 c, vec2 into)
         {
-            MakePerp(a, b, edgeTranslation);
+            vec2 perp = new vec2();
+            MakePerp(a, b, perp);
             vec2 mean = a.Plus(b);
             into.x = mean.x * 0.5 + c.x;
             into.y = mean.y * 0.5 + c.y;
-            if (edgeTranslation.Dot(into.Minus(a)) < 0)
+            if (perp.Dot(into.Minus(a)) < 0)
             {
                 into.Reverse();
             }

@@ -35,8 +35,8 @@ namespace TestApp.simpleFramework
         {
             int a = (int)(normalized_a * 255);
             Color c = Color.FromArgb(a, r, g, b);
-            // A new Pen and Brush are created on every call and the previous ones are not
-            // disposed.
+            lineStyle.Dispose();
+            if (fillStyle != null) { fillStyle.Dispose(); }
             lineStyle = new Pen(c, (float)wid);
             fillStyle = new SolidBrush(c);
             col1 = Color.FromArgb(255, 255, 255);
@@ -178,9 +178,11 @@ namespace TestApp.simpleFramework
 
         public void DrawString(double x, double y, string str)
         {
-            Font drawFont = new Font(FontFamily.GenericMonospace, 8);
-            SolidBrush drawBrush = new SolidBrush(lineStyle.Color);
-            gbuffer.DrawString(str, drawFont, drawBrush, (float)x, (float)y);
+            using (Font drawFont = new Font(FontFamily.GenericMonospace, 8))
+            using (SolidBrush drawBrush = new SolidBrush(lineStyle.Color))
+            {
+                gbuffer.DrawString(str, drawFont, drawBrush, (float)x, (float)y);
+            }
         }
 
 

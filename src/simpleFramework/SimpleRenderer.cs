@@ -42,8 +42,7 @@ namespace TestApp.simpleFramework
         //Drawing Functions
 
         /// <summary>
-        /// The square rotates with the view angle added to its own angle. Its centre is pushed by
-        /// half the pen width.
+        /// The square rotates with the view angle added to its own angle.
         /// </summary>
         public void DrawSquare(double x, double y, double l, double ang)
         {
@@ -62,8 +61,8 @@ namespace TestApp.simpleFramework
                 lenOfSide = Math.Abs(viewScale * l);
                 p.Width = thicc;
 
-                double x0 = x + thicc / 2;
-                double y0 = y + thicc / 2;
+                double x0 = x;
+                double y0 = y;
                 double xh1 = (lenOfSide / 2) * sinA;
                 double yh1 = (lenOfSide / 2) * cosA;
                 double xh2 = (lenOfSide / 2) * cosA;
@@ -120,17 +119,15 @@ namespace TestApp.simpleFramework
             double x0a, double y0a, double x1a, double y1a)
         {
             PointF[] points = new PointF[8];
-            double temp;
-            GetPointUsingView(x0, y0, out temp, out y0); points[0].X = (float)temp; points[0].Y = (float)y0;
-            // The y0 value is already converted on the line above, so this call converts it a
-            // second time.
-            GetPointUsingView(x1, y0, out temp, out y0); points[1].X = (float)temp; points[1].Y = (float)y0;
-            GetPointUsingView(x1, y1, out temp, out y1); points[2].X = (float)temp; points[2].Y = (float)y1;
-            GetPointUsingView(x0, y1, out temp, out y1); points[3].X = (float)temp; points[3].Y = (float)y1;
-            GetPointUsingView(x0a, y0a, out temp, out y0a); points[4].X = (float)temp; points[4].Y = (float)y0a;
-            GetPointUsingView(x1a, y0a, out temp, out y0a); points[5].X = (float)temp; points[5].Y = (float)y0a;
-            GetPointUsingView(x1a, y1a, out temp, out y1a); points[6].X = (float)temp; points[6].Y = (float)y1a;
-            GetPointUsingView(x0a, y1a, out temp, out y1a); points[7].X = (float)temp; points[7].Y = (float)y1a;
+            double temp, tempY;
+            GetPointUsingView(x0, y0, out temp, out tempY); points[0].X = (float)temp; points[0].Y = (float)tempY;
+            GetPointUsingView(x1, y0, out temp, out tempY); points[1].X = (float)temp; points[1].Y = (float)tempY;
+            GetPointUsingView(x1, y1, out temp, out tempY); points[2].X = (float)temp; points[2].Y = (float)tempY;
+            GetPointUsingView(x0, y1, out temp, out tempY); points[3].X = (float)temp; points[3].Y = (float)tempY;
+            GetPointUsingView(x0a, y0a, out temp, out tempY); points[4].X = (float)temp; points[4].Y = (float)tempY;
+            GetPointUsingView(x1a, y0a, out temp, out tempY); points[5].X = (float)temp; points[5].Y = (float)tempY;
+            GetPointUsingView(x1a, y1a, out temp, out tempY); points[6].X = (float)temp; points[6].Y = (float)tempY;
+            GetPointUsingView(x0a, y1a, out temp, out tempY); points[7].X = (float)temp; points[7].Y = (float)tempY;
 
             using (LinearGradientBrush lb = new LinearGradientBrush(points[0], points[4], col1a, col2a))
             {
