@@ -164,6 +164,29 @@ namespace TestApp.Tests
 			Assert.InRange( Pos( c ).y, floor - 20, floor + 20 );
 		}
 
+		// H and J cast their ray away from the closest point on the inflated surface, which lies on the body's far side from the ground.
+		[Theory]
+		[InlineData( "CCH" )]
+		[InlineData( "CCJ" )]
+		public void ControllersHAndJWalkAndJump( string scene ){
+			FormDriver d = Open( scene );
+			Body c = Bodies( Sim( d ) )[0];
+			Run( d, 100 );
+			vec2 rest = Pos( c );
+			d.KeyDown( Keys.Right );
+			Run( d, 40 );
+			d.KeyUp( Keys.Right );
+			Assert.True( Pos( c ).x > rest.x + 20 );
+			Run( d, 60 );
+			double floor = Pos( c ).y;
+			d.KeyDown( Keys.C );
+			Run( d, 10 );
+			d.KeyUp( Keys.C );
+			Assert.True( Pos( c ).y < floor - 10 );
+			Run( d, 150 );
+			Assert.InRange( Pos( c ).y, floor - 20, floor + 20 );
+		}
+
 		// Middle edge of the solved offset lines, from the two intersections.
 		static double MiddleEdge( vec2 p0, vec2 p1, vec2 p2, vec2 p3, double r0, double r1, double r2 ){
 			vec2[] p = { p0, p1, p2, p3 };

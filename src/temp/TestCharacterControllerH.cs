@@ -124,14 +124,15 @@ namespace TestApp.temp
             {
                 vec2 bodyToNearestPoint = body_pos.To(debug_closest_point);
                 bodyToNearestPoint.Normalize();
-                // raydir points from the body toward the closest point and is a member, so Draw
-                // and the next tick reuse the latest direction.
+                // The closest point is pushed out of the inflated ground, to the body's far side, so
+                // raydir points away from it, toward the ground; it is a member, so Draw and the
+                // next tick reuse the latest direction.
                 raydir.Copy(bodyToNearestPoint);
                 raydir.Scale(-1.0);
                 vec2 to = raydir.Clone();
                 to.Scale(raylen);
 
-                // A ray of length raylen is cast toward the closest point; if nothing is hit, the
+                // A ray of length raylen is cast toward the ground; if nothing is hit, the
                 // character falls back to air control.
                 QueryResult_Ray qr = collsys.RayQuery_FirstIntersection(coll_group, body_pos.x, body_pos.y,
                     body_pos.x + to.x, body_pos.y + to.y, raythickness);
