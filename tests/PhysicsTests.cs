@@ -9,6 +9,7 @@ using TestApp.math;
 using TestApp.simpleFramework;
 using TestApp.simulation;
 using TestApp.simulation.collision.collisionshape;
+using TestApp.simulation.collision.geometryfeature;
 using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics.constraint;
 using TestApp.simulation.dynamics.constraint.frictionconstraint;
@@ -360,6 +361,22 @@ namespace TestApp.Tests
 			Assert.Equal( 100, dist.CalcCurrentState(), 3 );
 			Tick( sim, 60 );
 			Assert.Equal( 40, dist.CalcCurrentState(), 1 );
+		}
+
+		[Fact]
+		public void EachSegmentsBoxCoversItsEndsBesideAnAddedCircle(){
+			CollisionPolygon poly = new CollisionPolygon( new List<vec2>{ new vec2( -10, -10 ), new vec2( 10, -10 ), new vec2( 10, 10 ), new vec2( -10, 10 ) }, 2.0 );
+			poly.AddCircle( new vec2( 0, 0 ), 4.0 );
+			Action covered = () => {
+				foreach( Lineseg s in poly.GetLinesegs() ){
+					Assert.True( s.GetAABB().TestPoint( s.GetPrevVert().GetPos() ) );
+					Assert.True( s.GetAABB().TestPoint( s.GetNextVert().GetPos() ) );
+				}
+			};
+			poly.InitCollisionData( new vec2( 100, 100 ), 0.0, null );
+			covered();
+			poly.UpdateCollisionGeometry_Static( new vec2( 200, 100 ), 0.0 );
+			covered();
 		}
 	}
 }

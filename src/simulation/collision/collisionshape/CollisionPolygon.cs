@@ -433,10 +433,10 @@ namespace TestApp.simulation.collision.collisionshape
 			for (int i=0; i<segList.Count; i++)
 			{
 				AABB bb = segList[i].GetAABB();
-				// Assumes vertList and segList share indices; circle verts appended after a
-				// polygon break this pairing.
+				// Vertex i starts segment i; circle verts come after the polygon's verts, so the
+				// wrap is over the segment count.
 				AABB bb0 = vertList[i].GetAABB();
-				AABB bb1 = vertList[(i+1)%vertList.Count].GetAABB();
+				AABB bb1 = vertList[(i+1)%segList.Count].GetAABB();
 				double px = Math.Min(bb0.xmin, bb1.xmin);
 				double mx = Math.Max(bb0.xmax, bb1.xmax);
 				double py = Math.Min(bb0.ymin, bb1.ymin);
@@ -463,7 +463,7 @@ namespace TestApp.simulation.collision.collisionshape
 			{
 				AABB bb = segList[i].GetAABB();
 				AABB bb0 = vertList[i].GetAABB();
-				AABB bb1 = vertList[(i+1)%vertList.Count].GetAABB();
+				AABB bb1 = vertList[(i+1)%segList.Count].GetAABB();
 				double px = Math.Min(bb0.xmin, bb1.xmin);
 				double mx = Math.Max(bb0.xmax, bb1.xmax);
 				double py = Math.Min(bb0.ymin, bb1.ymin);
