@@ -14,6 +14,7 @@ using TestApp.simulation.dynamics.body;
 using TestApp.simulation.dynamics.constraint;
 using TestApp.simulation.dynamics.constraint.frictionconstraint;
 using TestApp.simulation.dynamics.dof;
+using TestApp.simulation.dynamics.particle;
 using TestApp.simulation.dynamics.constraint.configurationofdof;
 using TestApp.simulation.dynamics.constraint.configurationtarget;
 using TestApp.simulation.dynamics.constraint.configurationtarget.region1d;
@@ -377,6 +378,16 @@ namespace TestApp.Tests
 			covered();
 			poly.UpdateCollisionGeometry_Static( new vec2( 200, 100 ), 0.0 );
 			covered();
+		}
+
+		[Fact]
+		public void TheAxialStateReadsTheCommittedAxis(){
+			Particle a = new Particle( 0, 0, 1.0 ), b = new Particle( 20, 0, 1.0 );
+			DOF_Stick frame = new DOF_Stick( a, b, new StickConstraint( a, b, 20.0 ) );
+			var axial = new ConfigurationOfDOF_Axial( new DOF_Kinematic( 0, 0, 0 ), new DOF_Kinematic( 10, 0, 0 ), frame, 0, 0, 0, 0, 1, 0 );
+			// the solver has turned the frame a quarter turn, the committed pose has not moved
+			b.t.x = 0; b.t.y = 20;
+			Assert.Equal( -10, axial.CalcCurrentState(), 6 );
 		}
 	}
 }

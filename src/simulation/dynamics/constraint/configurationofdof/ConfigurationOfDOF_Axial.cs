@@ -41,9 +41,7 @@ namespace TestApp.simulation.dynamics.constraint.configurationofdof {
         public override double CalcCurrentState() {
             vec2 p1 = dof1.LocalToGlobal(r1.x, r1.y);
             vec2 p2 = dof2.LocalToGlobal(r2.x, r2.y);
-            // This uses the solver rotation for the axis, unlike the non-solver positions used for
-            // the points.
-            vec2 n = dof3.RotToGlobal_Solver(n_local.x, n_local.y);
+            vec2 n = dof3.RotToGlobal(n_local.x, n_local.y);
             vec2 dp = p2.To(p1);
             return dp.Dot(n);
         }
