@@ -15,9 +15,11 @@ using TestApp.simulation.dynamics.constraint;
 using TestApp.simulation.dynamics.constraint.frictionconstraint;
 using TestApp.simulation.dynamics.dof;
 using TestApp.simulation.dynamics.particle;
+using TestApp.simulation.dynamics.solver;
 using TestApp.simulation.dynamics.constraint.configurationofdof;
 using TestApp.simulation.dynamics.constraint.configurationtarget;
 using TestApp.simulation.dynamics.constraint.configurationtarget.region1d;
+using TestApp.simulation.dynamics.constraint.frame;
 using TestApp.simulation.dynamics.constraintgeometry;
 using TestApp.temp;
 using Xunit;
@@ -388,6 +390,15 @@ namespace TestApp.Tests
 			// the solver has turned the frame a quarter turn, the committed pose has not moved
 			b.t.x = 0; b.t.y = 20;
 			Assert.Equal( -10, axial.CalcCurrentState(), 6 );
+		}
+
+		[Fact]
+		public void AConstraintFillsTheJacobianSlotAtItsOffset(){
+			JMap other = new JMap( 1, 2 );
+			JMap[] maps = { other, null, null };
+			new AngularFreedom( new DOF_Kinematic( 0, 0, 0 ), 0.5 ).FillAndBufferJacMaps( maps, 2 );
+			Assert.Same( other, maps[0] );
+			Assert.NotNull( maps[2] );
 		}
 	}
 }

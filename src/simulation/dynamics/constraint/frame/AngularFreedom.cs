@@ -62,7 +62,7 @@ namespace TestApp.simulation.dynamics.constraint.frame
         }
         public override void FillAndBufferJacMaps(JMap[] jacMaps, int offset)
         {
-            jacMaps[0] = dof.GetJacMap_Unsafe();
+            jacMaps[offset] = dof.GetJacMap_Unsafe();
         }
 
         //returns value such that true velocity = -err / dt
