@@ -21,6 +21,7 @@ using TestApp.simulation.dynamics.constraint.configurationtarget;
 using TestApp.simulation.dynamics.constraint.configurationtarget.region1d;
 using TestApp.simulation.dynamics.constraint.frame;
 using TestApp.simulation.dynamics.constraintgeometry;
+using TestApp.simulation.dynamics.constraintgeometry.pathsegment;
 using TestApp.temp;
 using Xunit;
 
@@ -399,6 +400,14 @@ namespace TestApp.Tests
 			new AngularFreedom( new DOF_Kinematic( 0, 0, 0 ), 0.5 ).FillAndBufferJacMaps( maps, 2 );
 			Assert.Same( other, maps[0] );
 			Assert.NotNull( maps[2] );
+		}
+
+		[Fact]
+		public void APointOnACornerOfAPathGetsAUnitTangent(){
+			var corner = new PathSegment_Vertex( new vec2( 5, 5 ), new vec2( 1, 0 ), new vec2( 0, 1 ), 0 );
+			var result = new QueryResult_PathSegment();
+			Assert.True( corner.CalcClosestPointInfo( result, new vec2( 5, 5 ) ) );
+			Assert.Equal( 1, result.GetTangent().Len(), 6 );
 		}
 	}
 }

@@ -70,7 +70,9 @@ namespace TestApp.simulation.dynamics.constraintgeometry.pathsegment {
                     double len = toPt.Len();
                     if (len < 1e-05) {
                         // hopefully, this case is inconsequential, as we end up giving it an arbitrary direction based on the vertex dir..
-                        Console.WriteLine("WARNING! PathSegment_Vertex.CalcClosestPointInfo() has a null delta vector -- query point is ON vert.. we should be handling this better, but we're not -- FIX THIS!!");
+                        Console.WriteLine("WARNING! PathSegment_Vertex.CalcClosestPointInfo() has a null delta vector -- query point is ON vert.. giving it the incoming tangent");
+                        result.SetValues(0.0, p0, d0);
+                        return true;
                     }
                     toPt.Scale(1.0/len);
                     // The perpendicular of the unit vector to the query point, signed by curvedir,
