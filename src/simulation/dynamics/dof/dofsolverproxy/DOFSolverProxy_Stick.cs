@@ -102,11 +102,11 @@ namespace TestApp.simulation.dynamics.dof.dofsolverproxy
             this.BuildGradients_UndirectedDistance(x, y, a, b);
 
             vec2 v = p2.t.To(p1.t);
-            // When the particles share an x coordinate, the call leaves only the distance
-            // gradients in place and skips the angle term.
-            if (v.x == 0) { Console.WriteLine("DOFGradientProxy_Stick.BuildGradients_Angle() has a null v.x: " + v.ToString()); return; }
+            // When the particles coincide, the call leaves only the distance gradients in place
+            // and skips the angle term.
+            if (v.x == 0 && v.y == 0) { Console.WriteLine("DOFGradientProxy_Stick.BuildGradients_Angle() has a null v: " + v.ToString()); return; }
 
-            double denom = (((v.y / v.x) * (v.y / v.x)) + 1) * (v.x * v.x);
+            double denom = (v.x * v.x) + (v.y * v.y);
             vec2 g = v.Perp(); g.Scale(-1 / denom);
 
             g1.x -= g.x; g1.y -= g.y;
@@ -118,9 +118,9 @@ namespace TestApp.simulation.dynamics.dof.dofsolverproxy
             vec2 v = p2.t.To(p1.t);
             // In this degenerate case the previous gradients stay unchanged, because nothing is
             // cleared before the early return.
-            if (v.x == 0) { Console.WriteLine("DOFGradientProxy_Stick.BuildGradients_Orn() has a null v.x: " + v.ToString()); return; }
+            if (v.x == 0 && v.y == 0) { Console.WriteLine("DOFGradientProxy_Stick.BuildGradients_Orn() has a null v: " + v.ToString()); return; }
 
-            double denom = (((v.y / v.x) * (v.y / v.x)) + 1) * (v.x * v.x);
+            double denom = (v.x * v.x) + (v.y * v.y);
             vec2 g = v.Perp(); g.Scale(-1 / denom);
             
             g1.x = scale * g.x; g1.y = scale * g.y;
