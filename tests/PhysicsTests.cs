@@ -149,31 +149,13 @@ namespace TestApp.Tests
 			Assert.Equal( 0.10, w.GetSpeed(), 6 );
 		}
 
-		[Fact]
-		public void ControllerKWalksAndJumps(){
-			FormDriver d = Open( "" );
-			Body c = Bodies( Sim( d ) )[0];
-			Run( d, 100 );
-			vec2 rest = Pos( c );
-			d.KeyDown( Keys.Right );
-			Run( d, 40 );
-			d.KeyUp( Keys.Right );
-			Assert.True( Pos( c ).x > rest.x + 20 );
-			Run( d, 60 );
-			double floor = Pos( c ).y;
-			d.KeyDown( Keys.C );
-			Run( d, 10 );
-			d.KeyUp( Keys.C );
-			Assert.True( Pos( c ).y < floor - 10 );
-			Run( d, 150 );
-			Assert.InRange( Pos( c ).y, floor - 20, floor + 20 );
-		}
-
-		// H and J cast their ray away from the closest point on the inflated surface, which lies on the body's far side from the ground.
+		// the default scene runs controller K; H and J cast their ray away from the closest point on the inflated surface,
+		// which lies on the body's far side from the ground
 		[Theory]
+		[InlineData( "" )]
 		[InlineData( "CCH" )]
 		[InlineData( "CCJ" )]
-		public void ControllersHAndJWalkAndJump( string scene ){
+		public void ControllersKHAndJWalkAndJump( string scene ){
 			FormDriver d = Open( scene );
 			Body c = Bodies( Sim( d ) )[0];
 			Run( d, 100 );
