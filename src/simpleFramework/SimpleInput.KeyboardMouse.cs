@@ -165,14 +165,14 @@ namespace TestApp.simpleFramework{
 		public bool IsKeyDown( byte keyCode ){
 			// Keys values above 255 would exceed this table; the byte argument caps lookups at
 			// 255.
-			bool state = keys[ (int)keyCode ];
+			bool state = keys[ keyCode ];
 			return state;
 		}
 		public bool IsKeyPressed( byte keyCode ){
-			return keytriggers[ (int)keyCode ] > 0;
+			return keytriggers[ keyCode ] > 0;
 		}
 		public bool IsKeyReleased( byte keyCode ){
-			return keytriggers[ (int)keyCode ] < 0;
+			return keytriggers[ keyCode ] < 0;
 		}
 
 

@@ -39,8 +39,8 @@ namespace TestApp.simpleFramework
         void TickGravity()
         {
             gravMono = CapsLock();
-            bool s = IsKeyDown(19) || (IsKeyDown(91) && IsKeyDown(17));
-            if (s)
+            bool gravityKeysHeld = IsKeyDown(19) || (IsKeyDown(91) && IsKeyDown(17));
+            if (gravityKeysHeld)
             {
                 cur_grav_x = grav_x;
                 cur_grav_y = grav_y;
@@ -55,7 +55,7 @@ namespace TestApp.simpleFramework
             mousePos = GetMousePos();
             if (gravMono)
             {
-                if (IsKeyDown(65))
+                if (IsKeyDown(kb_A))
                 {
                     grav_x = mousePos.x;
                     grav_y = mousePos.y;
@@ -63,13 +63,13 @@ namespace TestApp.simpleFramework
             }
             else
             {
-                if (IsKeyDown(88))
+                if (IsKeyDown(kb_X))
                 {
                     MakeInward(edge0, mousePos, edge1, edgeTranslation);
                     edge1.x = mousePos.x;
                     edge1.y = mousePos.y;
                 }
-                if (IsKeyDown(90))
+                if (IsKeyDown(kb_Z))
                 {
 
                     MakeInward(mousePos, edge1, edge0, edgeTranslation);
