@@ -385,9 +385,9 @@ namespace TestApp
 
                         // The vertex flipped is the one closest to the mouse, found again here; a
                         // selected vertex only gates the action.
-                        DCEL_Vertex clost = this.model.MoveVerts_DEBUG_GetClosestVert(this.input.GetMousePos());
-                        bool bool0 = this.model.GetVertexIsSecretBridge(clost);
-                        this.model.SetVertexIsSecretBridge(clost, !bool0);
+                        DCEL_Vertex closestVert = this.model.MoveVerts_DEBUG_GetClosestVert(this.input.GetMousePos());
+                        bool isSecretBridge = this.model.GetVertexIsSecretBridge(closestVert);
+                        this.model.SetVertexIsSecretBridge(closestVert, !isSecretBridge);
                     }
                 }
 
@@ -521,8 +521,8 @@ namespace TestApp
                     linesEdge_2.Add(p1m);
                     linesEdge_1.Add(p1perp);
 
-                    HalfedgeJointType jj = this.model.GetJointType(ed);
-                    if (jj == HalfedgeJointType.endcap)
+                    HalfedgeJointType jointType = this.model.GetJointType(ed);
+                    if (jointType == HalfedgeJointType.endcap)
                     {
                         dir.Normalize();
                         // An endcap handle lies behind the start vertex, opposite the edge
@@ -534,9 +534,9 @@ namespace TestApp
                         linesEndcaps_2.Add(p1.Plus(dir));
                     }
                     else if (
-                        jj == HalfedgeJointType.concave_bevel ||
-                        jj == HalfedgeJointType.convex_bevel ||
-                        jj == HalfedgeJointType.thickness_bevel
+                        jointType == HalfedgeJointType.concave_bevel ||
+                        jointType == HalfedgeJointType.convex_bevel ||
+                        jointType == HalfedgeJointType.thickness_bevel
                     )
                     {
                         vec2 p2_2 = this.model.GetVertexPosition_Public(this.model.GetHalfedgeStartVert(ed.prev));
