@@ -154,9 +154,9 @@ namespace TestApp
             r2 = targ2;
 
             int LimitIterCount = 8;
-            int SumIndex = 0;
+            int IterIndex = 0;
 
-            while(SumIndex < LimitIterCount)
+            while(IterIndex < LimitIterCount)
             {
                 vec2 left_pos_0 = new vec2(p0.x + r0 * e0perp.x, p0.y + r0 * e0perp.y);
                 vec2 left_pos_1 = new vec2(p1.x + r1 * e1perp.x, p1.y + r1 * e1perp.y);
@@ -193,7 +193,7 @@ namespace TestApp
                 r0 = Math.Max(this.minThickness, r0);
                 r1 = Math.Max(this.minThickness, r1);
                 r2 = Math.Max(this.minThickness, r2);
-                SumIndex++;
+                IterIndex++;
             }
 
             vec2 to0 = e0perp.Clone();
@@ -236,14 +236,14 @@ namespace TestApp
 
             // Non-solution code.
 
-            double stdDev = 2.0;
+            double boxHalfSize = 2.0;
 
             this.rend.SetStyle(1.0, 0, 0, 0, 1.0);
 
-            this.rend.DrawAABB(p0.x - stdDev, p0.x + stdDev, p0.y - stdDev, p0.y + stdDev);
-            this.rend.DrawAABB(p1.x - stdDev, p1.x + stdDev, p1.y - stdDev, p1.y + stdDev);
-            this.rend.DrawAABB(p2.x - stdDev, p2.x + stdDev, p2.y - stdDev, p2.y + stdDev);
-            this.rend.DrawAABB(p3.x - stdDev, p3.x + stdDev, p3.y - stdDev, p3.y + stdDev);
+            this.rend.DrawAABB(p0.x - boxHalfSize, p0.x + boxHalfSize, p0.y - boxHalfSize, p0.y + boxHalfSize);
+            this.rend.DrawAABB(p1.x - boxHalfSize, p1.x + boxHalfSize, p1.y - boxHalfSize, p1.y + boxHalfSize);
+            this.rend.DrawAABB(p2.x - boxHalfSize, p2.x + boxHalfSize, p2.y - boxHalfSize, p2.y + boxHalfSize);
+            this.rend.DrawAABB(p3.x - boxHalfSize, p3.x + boxHalfSize, p3.y - boxHalfSize, p3.y + boxHalfSize);
 
             this.rend.DrawLine(p0.x, p0.y, p1.x, p1.y);
             this.rend.DrawLine(p1.x, p1.y, p2.x, p2.y);
