@@ -80,8 +80,7 @@ namespace TestApp
         {
             for (int i = 0; i < dList.Count; ++i)
             {
-                TestBipedDriver_BlindTrajectory d = dList[i];
-                d.Tick();
+                dList[i].Tick();
             }
             for (int i = 0; i < characterList.Count; ++i)
             {
@@ -110,8 +109,8 @@ namespace TestApp
             prevT = curT;
             // Stopwatch ticks are turned into seconds by dividing by Stopwatch.Frequency, then
             // into milliseconds.
-            double mil1 = dT / (double)tps;
-            double ms1 = mil1 * 1000;
+            double seconds = dT / tps;
+            double ms1 = seconds * 1000;
             rend.SetStyle(1, 0, 0, 0, 1.0);
             rend.DrawString(10, 495, "ms/f: " + ms1);
 
@@ -170,7 +169,7 @@ namespace TestApp
                 sim.Tick(rend, tps);
                 long t1 = Stopwatch.GetTimestamp();
                 double dT1 = t1 - t0;
-                double ms2 = dT1 / (double)tps * 1000;
+                double ms2 = dT1 / tps * 1000;
                 rend.DrawString(10, 555, " sim: " + ms2);
 
                 // The drivers and characters run after the sim tick, so their transient
