@@ -478,31 +478,31 @@ namespace TestApp{
 
 		// (signedArea is + for CCW winding order, but Y is swapped, making it negative)
 		private double CalcPolygonSignedArea( List<vec2> vList ){
-			double absArea = 0.0;
+			double signedArea = 0.0;
 			vec2 p0 = vList[0];
 
 			for( int i=1; i<vList.Count-1; i++ ){
 				// fan-fold
 				vec2 p1 = vList[i];
 				vec2 p2 = vList[ i+1 ];
-				absArea += TriangleSignedArea( p0, p1, p2 );
+				signedArea += TriangleSignedArea( p0, p1, p2 );
 			}
 
-			return absArea;
+			return signedArea;
 		}
 
 		private double CalcPolygonSignedArea_Indexed( List<int> iList, List<vec2> vList ){
-			double absArea = 0.0;
+			double signedArea = 0.0;
 			vec2 p0 = vList[ iList[ 0 ] ];
 
 			for( int i=1; i<iList.Count-1; i++ ){
 				// fan-fold
 				vec2 p1 = vList[ iList[ i ] ];
 				vec2 p2 = vList[ iList[ i+1 ] ];
-				absArea += TriangleSignedArea( p0, p1, p2 );
+				signedArea += TriangleSignedArea( p0, p1, p2 );
 			}
 
-			return absArea;
+			return signedArea;
 		}
 
 		private int IsVertConcave( vec2 a, vec2 b, vec2 c ){
