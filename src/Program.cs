@@ -766,11 +766,11 @@ namespace TestApp{
 			// Must run before any window is created, so it comes before the app form is built.
 			System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
 			string mode = args.Length > 0 ? args[0] : "";
-			Form h = mode == "geom" ? new App_GeomTest()
+			Form form = mode == "geom" ? new App_GeomTest()
 				: mode == "thickness" ? new App_ThicknessSolverTest()
 				: mode == "physics" ? new App_PhysicsTest( args.Length > 1 ? args[1] : "" )
 				: (Form)new App_DCELTest();
-			Application.Run(h);
+			Application.Run(form);
 		}
 	}
 
