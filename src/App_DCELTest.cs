@@ -814,22 +814,22 @@ namespace TestApp
             }
 
             // TEMP ...
-            if (input.IsKeyPressed(49))
+            if (input.IsKeyPressed((int)Keys.D1))
             {
                 // Number keys 1 to 6 (key codes 49 to 54) cycle debug views. Each value is taken
                 // modulo its number of styles.
                 drawFillStyle++;
                 drawFillStyle %= 3;
             }
-            if (input.IsKeyPressed(50))
+            if (input.IsKeyPressed((int)Keys.D2))
             {
                 model.DEBUG_DrawJointPointLines = !model.DEBUG_DrawJointPointLines;
             }
-            if (input.IsKeyPressed(51))
+            if (input.IsKeyPressed((int)Keys.D3))
             {
                 drawGroups = !drawGroups;
             }
-            if (input.IsKeyPressed(52))
+            if (input.IsKeyPressed((int)Keys.D4))
             {
                 drawHalfedgeStyle++;
                 drawHalfedgeStyle %= 3;
@@ -842,12 +842,12 @@ namespace TestApp
                     model.DEBUG_DrawHalfedgeJointFlags = true;
                 }
             }
-            if (input.IsKeyPressed(53))
+            if (input.IsKeyPressed((int)Keys.D5))
             {
                 drawSecretsStyle++;
                 drawSecretsStyle %= 3;
             }
-            if (input.IsKeyPressed(54))
+            if (input.IsKeyPressed((int)Keys.D6))
             {
                 drawModelStyle++;
                 drawModelStyle %= 4;
