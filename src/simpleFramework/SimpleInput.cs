@@ -33,13 +33,13 @@ namespace TestApp.simpleFramework
         double cur_grav_x, cur_grav_y;
         bool gravMono = false;
         /// <summary>
-        /// Called by Tick once per frame. Gravity is reported only while key 19 or keys
-        /// 91 and 17 together are held; otherwise it is zero.
+        /// Called by Tick once per frame. Gravity is reported only while Pause, or the left
+        /// Windows key and Ctrl together, are held; otherwise it is zero.
         /// </summary>
         void TickGravity()
         {
             gravMono = CapsLock();
-            bool gravityKeysHeld = IsKeyDown(19) || (IsKeyDown(91) && IsKeyDown(17));
+            bool gravityKeysHeld = IsKeyDown(Keys.Pause) || (IsKeyDown(Keys.LWin) && IsKeyDown(Keys.ControlKey));
             if (gravityKeysHeld)
             {
                 cur_grav_x = grav_x;
