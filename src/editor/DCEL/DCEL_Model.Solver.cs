@@ -30,15 +30,9 @@ namespace TestApp.editor.DCEL
 
 			// Bevel Calculations
 			double sinAngle = d1.Dot(d2.Perp());
-			object[] tsArray;
 			if (Math.Abs(sinAngle) < 1e-6)
 			{
-				tsArray = new object[4];
-				tsArray[0] = "WARNING!! DCEL_Model.SolveContoursHelper_InitConcaveBevel() hit an unhandled parallel joint!: ";
-				tsArray[1] = sinAngle;
-				tsArray[2] = ",";
-				tsArray[3] = curEdge.UID;
-				Console.WriteLine(string.Concat(tsArray));
+				Console.WriteLine("WARNING!! DCEL_Model.SolveContoursHelper_InitConcaveBevel() hit an unhandled parallel joint!: " + sinAngle + "," + curEdge.UID);
 				return;
 			}
 			vec2 src = new vec2(v1.x + t * n1.x, v1.y + t * n1.y);
@@ -65,14 +59,7 @@ namespace TestApp.editor.DCEL
 
 			if (isxn1.isParallel || isxn2.isParallel)
 			{
-				tsArray = new object[6];
-				tsArray[0] = "WARNING!! DCEL_Model.SolveContoursHelper_InitConcaveBevel() hit a parallel miter/bevel..?! ";
-				tsArray[1] = curEdge.UID;
-				tsArray[2] = " .. ";
-				tsArray[3] = isxn1.isParallel;
-				tsArray[4] = ",";
-				tsArray[5] = isxn2.isParallel;
-				Console.WriteLine(string.Concat(tsArray));
+				Console.WriteLine("WARNING!! DCEL_Model.SolveContoursHelper_InitConcaveBevel() hit a parallel miter/bevel..?! " + curEdge.UID + " .. " + isxn1.isParallel + "," + isxn2.isParallel);
 				return;
 			}
 			// Converted to fractions of edge length. bevelS is measured from the start of curEdge.
