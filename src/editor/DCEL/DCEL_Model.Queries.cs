@@ -629,8 +629,8 @@ namespace TestApp.editor.DCEL
 						//but 'new' points (immediate offsets) ARE directional! so I need to remember that for secret bridges!!
 						int newVertIndex = groupList[rwDstBridgeTargetGroups[i]].pointList.Count;
 						groupList[rwDstBridgeTargetGroups[i]].pointList.Add(rwDstBridgeVertPositions[i]);
-						ExportedData.ExportedGeometrySecretBridge level = new ExportedData.ExportedGeometrySecretBridge(rwDstBridgeVertGroups[i], rwDstBridgeVertIDs[i], rwDstBridgeTargetGroups[i], newVertIndex);
-						secretBridges.Add(level);
+						ExportedData.ExportedGeometrySecretBridge secretBridge = new ExportedData.ExportedGeometrySecretBridge(rwDstBridgeVertGroups[i], rwDstBridgeVertIDs[i], rwDstBridgeTargetGroups[i], newVertIndex);
+						secretBridges.Add(secretBridge);
 					}
 
 					secretAreas.Add(new ExportedData.ExportedGeometrySecretArea(TS, TSC, BR, BRC));
