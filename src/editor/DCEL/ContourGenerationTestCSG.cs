@@ -202,7 +202,7 @@ namespace TestApp.editor.DCEL
                         {
                         
                             //keep going until a small area at the center of the turtle shell
-                            double something = 0.7;
+                            double minParametricPos = 0.7;
 
                             //parallel strips whose offsets don't rise above the previous offset line are simply joined
                             bool isJoinedParallel = false;
@@ -225,10 +225,10 @@ namespace TestApp.editor.DCEL
                             {
                                 AddRawVertex(prevOffsetHigh, true);
                             }
-                            else if (dotProd > 0 && (intersection.isParallel || intersection.t0 < something || intersection.t1 < something))
+                            else if (dotProd > 0 && (intersection.isParallel || intersection.t0 < minParametricPos || intersection.t1 < minParametricPos))
                             {
-                                vec2 p0 = new vec2((prevPrevOffsetHigh.x + (something * prevDir.x)), (prevPrevOffsetHigh.y + (something * prevDir.y)));
-                                vec2 p1 = new vec2((offsetLow.x + (something * nextDir.x)), (offsetLow.y + (something * nextDir.y)));
+                                vec2 p0 = new vec2((prevPrevOffsetHigh.x + (minParametricPos * prevDir.x)), (prevPrevOffsetHigh.y + (minParametricPos * prevDir.y)));
+                                vec2 p1 = new vec2((offsetLow.x + (minParametricPos * nextDir.x)), (offsetLow.y + (minParametricPos * nextDir.y)));
                                 AddRawVertex(p0, true);
                                 AddRawVertex(p1, true);                            
                             }
