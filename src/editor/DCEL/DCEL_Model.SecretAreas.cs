@@ -741,19 +741,19 @@ namespace TestApp.editor.DCEL{
 				//*gimme a B
 				for(int i = 0; i<edgeList.Count; i++){
 					DCEL_Halfedge edge = edgeList[i];
-					// Despite its name, prevEdge holds edge.next here, so the S-side fix and the
+					// nextEdge holds edge.next, so the S-side fix and the
 					// pair fix act on the joint at the far end of edge.
-					DCEL_Halfedge prevEdge = edge.next;
+					DCEL_Halfedge nextEdge = edge.next;
 
 					if(edge.solver_jointtype == HalfedgeJointType.concave_bevel){
 						SolveContoursHelper_SolveConcaveBevel_FixedT(edge);
 					}
 
-					if(prevEdge.solver_jointtype == HalfedgeJointType.concave_bevel){
+					if(nextEdge.solver_jointtype == HalfedgeJointType.concave_bevel){
 						SolveContoursHelper_SolveConcaveBevel_FixedS(edge);
 					}
 
-					if(edge.solver_jointtype == HalfedgeJointType.concave_bevel && prevEdge.solver_jointtype == HalfedgeJointType.concave_bevel){
+					if(edge.solver_jointtype == HalfedgeJointType.concave_bevel && nextEdge.solver_jointtype == HalfedgeJointType.concave_bevel){
 						SolveContoursHelper_SolveConcaveBevelPair(edge);
 					}
 				}
