@@ -688,16 +688,16 @@ namespace TestApp.editor.DCEL
          }
 
          // i is decremented after a removal so the element that shifts into slot i is not skipped.
-         for (int ccID = 0; ccID < groups.Count; ccID++)
+         for (int groupIndex = 0; groupIndex < groups.Count; groupIndex++)
          {
-            int newGroupID = groups[ccID].referenceVert.groupID;
-            for (int i = ccID + 1; i < groups.Count; i++)
+            int newGroupID = groups[groupIndex].referenceVert.groupID;
+            for (int i = groupIndex + 1; i < groups.Count; i++)
             {
                if (groups[i].referenceVert.groupID == newGroupID)
                {
                   if (groups[i].isStatic == true)
                   {
-                     groups[ccID].isStatic = true;
+                     groups[groupIndex].isStatic = true;
                   }
                   groupMan.Deallocate( groups[i] );
                   groups.RemoveAt( i );
@@ -811,10 +811,10 @@ namespace TestApp.editor.DCEL
          }
 
          // Later duplicates are removed, so the earliest contour object for an id keeps its type.
-         for (int ccID = 0; ccID < contours.Count; ccID++)
+         for (int contourIndex = 0; contourIndex < contours.Count; contourIndex++)
          {
-            int newContourID = contours[ccID].referenceEdge.contourID;
-            for (int i = ccID + 1; i < contours.Count; i++)
+            int newContourID = contours[contourIndex].referenceEdge.contourID;
+            for (int i = contourIndex + 1; i < contours.Count; i++)
             {
                if (contours[i].referenceEdge.contourID == newContourID)
                {
