@@ -30,18 +30,18 @@ namespace TestApp.editor.SecretComputation
         /// </summary>
         public void CreateSecrets(DCEL_Model[] geomEditors)
         {
-            SecretFinder alpha = new SecretFinder(geomEditors);
-            List<Secret> alphaResult = alpha.GetListOfTriangles();
-            for (int i = 0; i < alphaResult.Count; ++i)
+            SecretFinder finder = new SecretFinder(geomEditors);
+            List<Secret> foundSecrets = finder.GetListOfTriangles();
+            for (int i = 0; i < foundSecrets.Count; ++i)
             {
-                AddSecret(alphaResult[i]);
+                AddSecret(foundSecrets[i]);
             }
 
-            SecretCorrector beta = new SecretCorrector(geomEditors, GetSecretList());
-            List<Secret> betaResult = beta.CorrectSecrets();
-            for (int i = 0; i < betaResult.Count; ++i)
+            SecretCorrector corrector = new SecretCorrector(geomEditors, GetSecretList());
+            List<Secret> correctedSecrets = corrector.CorrectSecrets();
+            for (int i = 0; i < correctedSecrets.Count; ++i)
             {
-                AddSecret(betaResult[i]);
+                AddSecret(correctedSecrets[i]);
             }
 
             for (int i = 0; i < secretList.Count; ++i)
