@@ -92,9 +92,9 @@ namespace TestApp.editor.DCEL
 			// Counts the outline steps from maxIndex to minIndex, wrapping; the loop below emits
 			// Ng+1 points including both ends.
 			int Ng = (minIndex-maxIndex+geomList.Count)%geomList.Count;
-			vec2 minV = geomList[maxIndex];
-			vec2 maxV = geomList[minIndex];
-			vec2 uTemp = M.RotToGlobal(minV.To(maxV));
+			vec2 maxV = geomList[maxIndex];
+			vec2 minV = geomList[minIndex];
+			vec2 uTemp = M.RotToGlobal(maxV.To(minV));
 			double uDot = Math.Abs(uTemp.Dot( edge.solver_edgedir.Perp()) );
 			// If the chosen span is parallel to the edge, no scale can make it match the edge
 			// thickness, so nothing is emitted.
@@ -141,9 +141,9 @@ namespace TestApp.editor.DCEL
 			vec2 dirE1 = M.RotToLocal(edge.solver_edgedir);
 			int maxIndex = GetSupportMappingIndex(dirE0,1);
 			int minIndex = GetSupportMappingIndex(dirE1,-1);
-			vec2 minV = geomList[maxIndex];
-			vec2 maxV = geomList[minIndex];
-			vec2 uTemp = M.RotToGlobal(minV.To(maxV));
+			vec2 maxV = geomList[maxIndex];
+			vec2 minV = geomList[minIndex];
+			vec2 uTemp = M.RotToGlobal(maxV.To(minV));
 			double uDot = Math.Abs(uTemp.Dot( edge.solver_edgedir.Perp()) );
 			if (uDot==0.0) 
 			{
@@ -155,8 +155,8 @@ namespace TestApp.editor.DCEL
 			vec2 vm = M.RotToGlobal(new vec2(0.0,scale));
 			// The outline point at minIndex mapped to world space; its part along the edge
 			// direction gives s.
-			vec2 dV_dT = new vec2(maxV.x * u.x + maxV.y * vm.x,
-								 maxV.x * u.y + maxV.y * vm.y);
+			vec2 dV_dT = new vec2(minV.x * u.x + minV.y * vm.x,
+								 minV.x * u.y + minV.y * vm.y);
 			double retVal = edge.solver_edgedir.Dot(dV_dT);
 			return retVal;
 		}
@@ -179,9 +179,9 @@ namespace TestApp.editor.DCEL
 			vec2 dirE1 = M.RotToLocal(edge.solver_edgedir);
 			int maxIndex = GetSupportMappingIndex(dirE0,1);
 			int minIndex = GetSupportMappingIndex(dirE1,-1);
-			vec2 minV = geomList[maxIndex];
-			vec2 maxV = geomList[minIndex];
-			vec2 uTemp = M.RotToGlobal(minV.To(maxV));
+			vec2 maxV = geomList[maxIndex];
+			vec2 minV = geomList[minIndex];
+			vec2 uTemp = M.RotToGlobal(maxV.To(minV));
 			double uDot = Math.Abs(uTemp.Dot( edge.solver_edgedir.Perp()) );
 			if (uDot==0.0) 
 			{
@@ -192,8 +192,8 @@ namespace TestApp.editor.DCEL
 			double scale = (trE0+trE1)/uDot;
 			vec2 u = M.RotToGlobal(new vec2(scale,0.0));
 			vec2 vm = M.RotToGlobal(new vec2(0.0,scale));
-			vec2 dV_dT = new vec2(minV.x * u.x + minV.y * vm.x,
-								 minV.x * u.y + minV.y * vm.y);
+			vec2 dV_dT = new vec2(maxV.x * u.x + maxV.y * vm.x,
+								 maxV.x * u.y + maxV.y * vm.y);
 			double retVal = he.solver_edgedir.Dot(dV_dT);
 			return he.solver_edgelen + retVal;
 		}
