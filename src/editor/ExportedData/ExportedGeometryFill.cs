@@ -4,11 +4,14 @@ using TestApp.editor.DCEL;
 namespace TestApp.editor.ExportedData
 {
     //stores an arbitrary set of IndexedTriangle
-    public partial class ExportedGeometryFill
+    public class ExportedGeometryFill
     {
         public int startingIndex;
         public int numTris;
 
+        /// <summary>
+        /// A range of triangles beginning at startingIndex, holding numTris entries.
+        /// </summary>
         public ExportedGeometryFill(int startI, int num)
         {
             startingIndex = startI;
