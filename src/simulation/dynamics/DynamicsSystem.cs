@@ -380,8 +380,8 @@ namespace TestApp.simulation.dynamics {
 			vec2 p3;
 			vec2 featBParent;
 
-			bodyA = (Body)feature1.GetBody();
-			bodyB = (Body)feature2.GetBody();
+			bodyA = feature1.GetBody();
+			bodyB = feature2.GetBody();
 			featA = feature1;
 			featB = feature2;
 

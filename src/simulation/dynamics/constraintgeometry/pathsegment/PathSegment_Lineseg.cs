@@ -64,7 +64,7 @@ namespace TestApp.simulation.dynamics.constraintgeometry.pathsegment
             
             // Turns distance into a 0..1 fraction; a zero-length segment gives a divide by zero
             // here.
-            double param = (double)( dist_along_segment / length );
+            double param = dist_along_segment / length;
             
             vec2 temp = p0.To( p1 );
             temp.Scale( param );
