@@ -77,20 +77,17 @@ namespace TestApp.simulation.dynamics.dof
 		/// </summary>
 		public override vec2 TransformPosition_BoneToSolver( double x, double y )
 		{
-			vec2 homo = new vec2( x, y );
-			return homo;
+			return new vec2( x, y );
 		}
 		
 		public override vec2 TransformNormal_BoneToSolver( double x, double y )
 		{
-			vec2 homo = new vec2( x, y );
-			return homo;
+			return new vec2( x, y );
 		}
 
 		public override vec2 TransformPosition_SolverToBone( double x, double y )
 		{
-			vec2 homo = new vec2( x, y );
-			return homo;
+			return new vec2( x, y );
 		}
 
 		public override vec2 RotToGlobal( double x, double y )

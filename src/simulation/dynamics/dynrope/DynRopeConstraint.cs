@@ -55,12 +55,9 @@ namespace TestApp.simulation.dynamics.dynrope {
 
         public void Solve( List<DynRopeNode> nodeList ) {
 
-            List<DynRopeNode> l = nodeList;
-             
-
             // Rebuilt every solve because nodes can be inserted or removed and pins move between
             // steps.
-            this.cod = BuildRopeConfiguration( l );
+            this.cod = BuildRopeConfiguration( nodeList );
 
             // calc c, we can step Lagrangian with c in this time step
             double cur = cod.CalcCurrentStateAndBuildGradients();            

@@ -27,15 +27,11 @@ namespace TestApp.simulation.dynamics.constraint.configurationofdof {
             double r1x, double r1y, double r2x, double r2y
            ) {
 
-            var r1_vec = new vec2(r1x, r1y);
-            var r2_vec = new vec2(r2x, r2y);
-
-
             // -1 marks the UID as unassigned until SetUID is called.
             this.UID = -1;
 
-            this.r1 = r1_vec;
-            this.r2 = r2_vec;
+            this.r1 = new vec2(r1x, r1y);
+            this.r2 = new vec2(r2x, r2y);
 
             this.dof1 = d1;
             this.dof2 = d2;

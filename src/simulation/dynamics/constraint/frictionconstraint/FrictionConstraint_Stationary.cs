@@ -22,13 +22,12 @@ namespace TestApp.simulation.dynamics.constraint.frictionconstraint
 
         public FrictionConstraint_Stationary(ConfigurationOfDOF_Distance_Directed tdofs)
         {
-            double s = 1;
             this.tangent_dofs = tdofs;
 
             isSlipping = false;
             motor_targ = 0;
             d_total = 0;
-            motorlimit = s;
+            motorlimit = 1;
         }
 
         public void CalculateTargetState()
