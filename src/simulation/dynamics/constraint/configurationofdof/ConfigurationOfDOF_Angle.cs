@@ -4,8 +4,8 @@ using TestApp.simpleFramework;
 using TestApp.math;
 using TestApp.simulation.dynamics.dof;
 
-//B. phsyical motivation: simple 'hinge' constraint between 2 DOFs
-//C. math: angular offset between 2 DOFs 
+//phsyical motivation: simple 'hinge' constraint between 2 DOFs
+//math: angular offset between 2 DOFs 
 
 namespace TestApp.simulation.dynamics.constraint.configurationofdof
 {
