@@ -181,8 +181,8 @@ namespace TestApp.simulation.dynamics {
 			// Runs after the controllers tick, so contact tangent controllers see this frame's
 			// controller targets.
 			cv = this.colList.Values;
-			foreach (CollisionConstraint c5 in cv) {
-				c5.UpdateTangentController();
+			foreach (CollisionConstraint contact in cv) {
+				contact.UpdateTangentController();
 			}
 
 			for (var i=0;i<this.popList.Count;++i) {
@@ -304,14 +304,14 @@ namespace TestApp.simulation.dynamics {
 					s.Solve();
 				}
 
-				foreach (CollisionConstraint c2 in colVal) {
-					c2.Solve();
+				foreach (CollisionConstraint contact in colVal) {
+					contact.Solve();
 				}
 			}
 
 			solves = 0;
-			foreach (CollisionConstraint c3 in colVal) {
-				solves+=c3.GetSolveCount();
+			foreach (CollisionConstraint contact in colVal) {
+				solves+=contact.GetSolveCount();
 			}
 
 			// Gives the average collision solve count per iteration. numits is never zero here
@@ -324,11 +324,11 @@ namespace TestApp.simulation.dynamics {
 			CollisionConstraint c;
 			List<UInt32> toRemove;
 			Dictionary<UInt32,CollisionConstraint>.KeyCollection k;
-			UInt32 key2;
+			UInt32 staleKey;
 
 			v = this.colList.Values;
-			foreach (CollisionConstraint c5 in v) {
-				c5.UpdateStaleness();
+			foreach (CollisionConstraint contact in v) {
+				contact.UpdateStaleness();
 			}
 
 			// Keys are gathered first and removed afterwards, because removing entries from the
@@ -336,19 +336,19 @@ namespace TestApp.simulation.dynamics {
 			toRemove = new List<UInt32>();
 
 			k = this.colList.Keys;
-			foreach (UInt32 k6 in k) {
-				c = this.colList[k6];
+			foreach (UInt32 key in k) {
+				c = this.colList[key];
 				// Contacts whose staleness is above the threshold are dropped. With a threshold of
 				// 2, a contact survives two updates without being refreshed and is removed on the
 				// third.
 				if (!(this.collisionstalenessthreshold>=c.GetStaleness())) {
-					toRemove.Add(k6);
+					toRemove.Add(key);
 				}
 			}
 
 			for (var i=0;i<toRemove.Count;++i) {
-				key2 = toRemove[i];
-				this.RemoveCollisionConstraint(key2);
+				staleKey = toRemove[i];
+				this.RemoveCollisionConstraint(staleKey);
 			}
 		}
 
@@ -366,10 +366,10 @@ namespace TestApp.simulation.dynamics {
 			GeometryFeature featB;
 			Body bodyF;
 			Body bodyD;
-			Vertex_Base featA2;
+			Vertex_Base vertA;
 			vec2 featAP;
 			UInt32 key;
-			CollisionConstraint column;
+			CollisionConstraint existing;
 			vec2 pA;
 			vec2 featAParent;
 			Double radius;
@@ -397,13 +397,13 @@ namespace TestApp.simulation.dynamics {
 				bodyD = bodyB;
 			}
 
-			featA2 = featA as Vertex_Base;
-			if (featA2==null) {
+			vertA = featA as Vertex_Base;
+			if (vertA==null) {
 				Console.WriteLine("WARNING! DynamicsSystem.GenerateCollisionConstraint() has a featureA that's not a vertex "+featA.GetFeatureType());
 				return;
 			}
 
-			featAP = featA2.GetPos();
+			featAP = vertA.GetPos();
 			// A vertex behind featB adds no contact and does not refresh an existing one, so that
 			// contact keeps ageing.
 			if (featB.IsBackfacing(featAP)) return;
@@ -413,19 +413,19 @@ namespace TestApp.simulation.dynamics {
 			// A pair already in contact only has its staleness reset; its geometry and limits stay
 			// as first built rather than being rebuilt each frame.
 			if (this.colList.ContainsKey(key)) {
-				column = this.colList[key];
-				column.ResetStaleness();
+				existing = this.colList[key];
+				existing.ResetStaleness();
 				return;
 			}
 
-			pA = featA2.GetPos_Local();
+			pA = vertA.GetPos_Local();
 			featAParent = bodyF.GetDOF().TransformPosition_BoneToSolver(pA.x,pA.y);
 			// The contact distance starts as the sum of both collision shape radii; circle
 			// vertices add their own radius on top.
 			radius = bodyF.GetCollisionShape().GetRadius() + bodyD.GetCollisionShape().GetRadius();
 
-			if (featA2 is CircleVert) {
-				cv = featA2 as CircleVert;
+			if (vertA is CircleVert) {
+				cv = vertA as CircleVert;
 				radius += cv.GetRadius();
 			}
 
@@ -440,37 +440,37 @@ namespace TestApp.simulation.dynamics {
 				ConfigurationOfDOF_Distance_Undirected cdU = new ConfigurationOfDOF_Distance_Undirected(bodyF.GetDOF(),
 					bodyD.GetDOF(),featAParent.x,featAParent.y,featBParent.x,featBParent.y);
 				FrictionConstraint_Null frictionConstraint = new FrictionConstraint_Null();
-				CollisionConstraint co2 = new CollisionConstraint(featA,featB,cdU,cdL,frictionConstraint);
-				this.AddCollisionConstraint(co2,key);
+				CollisionConstraint constraint = new CollisionConstraint(featA,featB,cdU,cdL,frictionConstraint);
+				this.AddCollisionConstraint(constraint,key);
 			} else if (featB is Lineseg) {
 				Lineseg lB;
 				lB = featB as Lineseg;
-				vec2 featAP9 = lB.GetPrevVert().GetPos_Local();
-				vec2 featBParent2 = bodyD.GetDOF().TransformPosition_BoneToSolver(featAP9.x,featAP9.y);
+				vec2 segStart = lB.GetPrevVert().GetPos_Local();
+				vec2 featBParent2 = bodyD.GetDOF().TransformPosition_BoneToSolver(segStart.x,segStart.y);
 				// The perpendicular of the segment tangent, turned into featB's body frame, is the
 				// axis the minimum-distance limit acts on; the second directed configuration uses
 				// that normal turned a quarter turn, along the segment, for friction.
-				vec2 tangent = lB.GetTangent().Perp();
-				tangent.Normalize();
-				vec2 normal = bodyD.GetDOF().RotToLocal_Solver(tangent.x,tangent.y);
+				vec2 globalNormal = lB.GetTangent().Perp();
+				globalNormal.Normalize();
+				vec2 normal = bodyD.GetDOF().RotToLocal_Solver(globalNormal.x,globalNormal.y);
 				Region1D_Linear_Min linearMin = new Region1D_Linear_Min(radius);
 				ConfigurationTarget_Limit cdL2 = new ConfigurationTarget_Limit(linearMin);
-				ConfigurationOfDOF_Distance_Directed cdZ = new ConfigurationOfDOF_Distance_Directed(bodyF.GetDOF(),bodyD.GetDOF(),
+				ConfigurationOfDOF_Distance_Directed cdNormal = new ConfigurationOfDOF_Distance_Directed(bodyF.GetDOF(),bodyD.GetDOF(),
 					featAParent.x,featAParent.y,featBParent2.x,featBParent2.y,normal.x,normal.y);
 				ConfigurationOfDOF_Distance_Directed cdDir = new ConfigurationOfDOF_Distance_Directed(bodyF.GetDOF(),bodyD.GetDOF(),
 					featAParent.x,featAParent.y,featBParent2.x,featBParent2.y,-normal.y,normal.x);
 
 				ConveyorBelt feat_belt1 = featA.GetBelt();
 				ConveyorBelt feat_belt2 = featB.GetBelt();
-				FrictionConstraint factie;
+				FrictionConstraint frictionConstraint;
 				// If either side is on a conveyor belt, friction is taken relative to both path
 				// DOFs; a side with no belt gets a static path DOF.
 				if (!(feat_belt1==null && feat_belt2==null)) {
-					PathDOF inputPDOF;
+					PathDOF pdof1;
 					if (feat_belt1==null) {
-						inputPDOF = new PathDOF_Static();
+						pdof1 = new PathDOF_Static();
 					} else {
-						inputPDOF = feat_belt1.GetPathDOF();						
+						pdof1 = feat_belt1.GetPathDOF();						
 					}
 
 					PathDOF pdof2;
@@ -480,36 +480,36 @@ namespace TestApp.simulation.dynamics {
 						pdof2 = feat_belt2.GetPathDOF();
 					}
 
-					factie = new FrictionConstraint_Moving(cdDir,inputPDOF,pdof2);
+					frictionConstraint = new FrictionConstraint_Moving(cdDir,pdof1,pdof2);
 				} else {
-					factie = new FrictionConstraint_Stationary(cdDir);
+					frictionConstraint = new FrictionConstraint_Stationary(cdDir);
 				}
 				
-				CollisionConstraint co2 = new CollisionConstraint(featA,featB,cdZ,cdL2,factie);
-				this.AddCollisionConstraint(co2,key);
+				CollisionConstraint constraint = new CollisionConstraint(featA,featB,cdNormal,cdL2,frictionConstraint);
+				this.AddCollisionConstraint(constraint,key);
 			} else if (featB is ConvexVert) {
 				if (featB is CircleVert) {
-					Vertex_Base featB2 = featB as Vertex_Base;
-					vec2 featBParent2 = featB2.GetPos_Local();
+					Vertex_Base vertB = featB as Vertex_Base;
+					vec2 featBParent2 = vertB.GetPos_Local();
 					CircleVert circ = featB as CircleVert;
 					radius += circ.GetRadius();
 					featBParent2 = bodyD.GetDOF().TransformPosition_BoneToSolver(featBParent2.x,featBParent2.y);
 					Region1D_Linear_Min rmin = new Region1D_Linear_Min(radius);
 					ConfigurationTarget_Limit cdl = new ConfigurationTarget_Limit(rmin);
 					ConfigurationOfDOF_Distance_Undirected cd = new ConfigurationOfDOF_Distance_Undirected(bodyF.GetDOF(),bodyD.GetDOF(),featAParent.x,featAParent.y,featBParent2.x,featBParent2.y);
-					FrictionConstraint_Null factie = new FrictionConstraint_Null();
-					CollisionConstraint co2 = new CollisionConstraint(featA,featB,cd,cdl,factie);
-					this.AddCollisionConstraint(co2,key);
+					FrictionConstraint_Null frictionConstraint = new FrictionConstraint_Null();
+					CollisionConstraint constraint = new CollisionConstraint(featA,featB,cd,cdl,frictionConstraint);
+					this.AddCollisionConstraint(constraint,key);
 				} else {
-					Vertex_Base featB2 = featB as Vertex_Base;
-					vec2 featBParent2 = featB2.GetPos_Local();
+					Vertex_Base vertB = featB as Vertex_Base;
+					vec2 featBParent2 = vertB.GetPos_Local();
 					featBParent2 = bodyD.GetDOF().TransformPosition_BoneToSolver(featBParent2.x,featBParent2.y);
 					Region1D_Linear_Min rmin = new Region1D_Linear_Min(radius);
 					ConfigurationTarget_Limit cdl = new ConfigurationTarget_Limit(rmin);
 					ConfigurationOfDOF_Distance_Undirected cd = new ConfigurationOfDOF_Distance_Undirected(bodyF.GetDOF(),bodyD.GetDOF(),featAParent.x,featAParent.y,featBParent2.x,featBParent2.y);
-					FrictionConstraint_Null factie = new FrictionConstraint_Null();
-					CollisionConstraint co2 = new CollisionConstraint(featA,featB,cd,cdl,factie);
-					this.AddCollisionConstraint(co2,key);	
+					FrictionConstraint_Null frictionConstraint = new FrictionConstraint_Null();
+					CollisionConstraint constraint = new CollisionConstraint(featA,featB,cd,cdl,frictionConstraint);
+					this.AddCollisionConstraint(constraint,key);	
 				}
 
 			}
