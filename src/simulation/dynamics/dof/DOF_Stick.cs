@@ -45,10 +45,10 @@ namespace TestApp.simulation.dynamics.dof
 		public override vec2 GetPos()
 		{
 			// The sum of inverse masses must be nonzero, otherwise the fractions are NaN.
-			var totalMass = p1.w + p2.w;
+			var totalInvMass = p1.w + p2.w;
 			// low w = high mass, high influence
-			var posFrac = p2.w / totalMass;
-			var negFrac = p1.w / totalMass;
+			var posFrac = p2.w / totalInvMass;
+			var negFrac = p1.w / totalInvMass;
 			
 			var centrepoint = new vec2(p1.p.x*posFrac + p2.p.x*negFrac, p1.p.y*posFrac + p2.p.y*negFrac);
 			
@@ -57,10 +57,10 @@ namespace TestApp.simulation.dynamics.dof
 		
 		public override vec2 GetPos_Solver()
 		{
-			var totalMass = p1.w + p2.w;
+			var totalInvMass = p1.w + p2.w;
 			// low w = high mass, high influence
-			var posFrac = p2.w / totalMass;
-			var negFrac = p1.w / totalMass;
+			var posFrac = p2.w / totalInvMass;
+			var negFrac = p1.w / totalInvMass;
 			
 			var centrepoint = new vec2(p1.t.x*posFrac + p2.t.x*negFrac, p1.t.y*posFrac + p2.t.y*negFrac);
 			
@@ -69,10 +69,10 @@ namespace TestApp.simulation.dynamics.dof
 		
 		public override vec2 GetPos_Vel()
 		{	
-			var totalMass = p1.w + p2.w;
+			var totalInvMass = p1.w + p2.w;
 			// low w = high mass, high influence
-			var posFrac = p2.w / totalMass;
-			var negFrac = p1.w / totalMass;
+			var posFrac = p2.w / totalInvMass;
+			var negFrac = p1.w / totalInvMass;
 			
 			var centrepoint = new vec2(p1.v.x*posFrac + p2.v.x*negFrac, p1.v.y*posFrac + p2.v.y*negFrac);
 			return centrepoint;

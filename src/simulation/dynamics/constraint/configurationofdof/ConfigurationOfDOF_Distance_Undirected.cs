@@ -189,14 +189,14 @@ namespace TestApp.simulation.dynamics.constraint.configurationofdof {
             vec2 n = p2.To( p1 );
             n.Normalize();
 
-            vec2 ninv = n.Perp();
+            vec2 perp = n.Perp();
 
             double w = 3.0;
             double lil = dir * 2.0;
 
             vec2 pA = new vec2( p2.x + limit*n.x, p2.y + limit*n.y );
-            vec2 pL = new vec2( pA.x - w*ninv.x, pA.y - w*ninv.y );
-            vec2 pR = new vec2( pA.x + w*ninv.x, pA.y + w*ninv.y );
+            vec2 pL = new vec2( pA.x - w*perp.x, pA.y - w*perp.y );
+            vec2 pR = new vec2( pA.x + w*perp.x, pA.y + w*perp.y );
 
             rend.DrawLine( pL.x, pL.y, pR.x, pR.y );
             rend.DrawLine( pL.x, pL.y, pL.x - lil*n.x, pL.y - lil*n.y );

@@ -99,8 +99,8 @@ namespace TestApp.simulation.dynamics.constraintgeometry.pathsegment {
 
             // The fraction of the length is mapped linearly onto the signed sweep, starting from
             // angle0.
-            double dir = dist_along_segment / length;
-            double angle = dir * angledelta;
+            double fraction = dist_along_segment / length;
+            double angle = fraction * angledelta;
             angle += angle0;
 
             vec2 d = new vec2( Math.Cos( angle ), Math.Sin( angle ) );
