@@ -356,8 +356,8 @@ namespace TestApp.simulation.collision.collisionshape
 		{
 			CircleVert cv = new CircleVert(pos,pS,r);
 			circleList.Add(cv);
-			vertList.Add(cv as Vertex_Base);
-			convexList.Add(cv as ConvexVert);
+			vertList.Add(cv);
+			convexList.Add(cv);
 			PushFeature(cv);
 		}
 

@@ -55,7 +55,7 @@ namespace TestApp.simulation.regioning.search
             uint radix = mark.GetRadix();
             if (mark.IsOccupied())
             {
-                CollisionBody body = (CollisionBody)mark.GetOccupier();
+                CollisionBody body = mark.GetOccupier();
                 if (body.HasRegioningPathID(pathID))
                 {
                     return false;
@@ -65,7 +65,7 @@ namespace TestApp.simulation.regioning.search
             }
             else if (mark.isProxy)
             {
-                Proxy proxy = (Proxy)mark.GetProxyRef();
+                Proxy proxy = mark.GetProxyRef();
                 if (proxy.HasRegioningPathID(pathID))
                 {
                     return false;
@@ -87,7 +87,7 @@ namespace TestApp.simulation.regioning.search
                     }
                     body.MarkRegioningPathID(pathID);
 
-                    AABB aabb = ((CollisionBody)body).GetAABB();
+                    AABB aabb = body.GetAABB();
                     bool result = aabb.IntersectSegment(p0x, p0y, p1x, p1y);
                     if (result)
                     {
@@ -110,17 +110,17 @@ namespace TestApp.simulation.regioning.search
                 RegistrationMark mark = registry.Get(i);
                 if (mark.IsOccupied())
                 {
-                    ((CollisionBody)mark.GetOccupier()).MarkRegioningPathID(RegioningHelper.GetPathIDPartner(pathID));
+                    mark.GetOccupier().MarkRegioningPathID(RegioningHelper.GetPathIDPartner(pathID));
                 }
                 else if (mark.isProxy)
                 {
-                    ((Proxy)mark.GetProxyRef()).MarkRegioningPathID(RegioningHelper.GetPathIDPartner(pathID));
+                    mark.GetProxyRef().MarkRegioningPathID(RegioningHelper.GetPathIDPartner(pathID));
                 }
                 else
                 {
                     for (int j = 0; j < mark.GetNumGhosts(); ++j)
                     {
-                        ((CollisionBody)mark.GetGhost(j)).MarkRegioningPathID(RegioningHelper.GetPathIDPartner(pathID));
+                        mark.GetGhost(j).MarkRegioningPathID(RegioningHelper.GetPathIDPartner(pathID));
                     }
                 }
             }
@@ -142,7 +142,7 @@ namespace TestApp.simulation.regioning.search
             }
             else if (mark.IsOccupied())
             {
-                CollisionBody ghost = (CollisionBody)mark.GetOccupier();
+                CollisionBody ghost = mark.GetOccupier();
                 registry.AddGhost(ghost, radix << 2);
                 // An occupied mark pushes its body down as a ghost and forces focus onto that
                 // child.
