@@ -1,7 +1,7 @@
 using TestApp.simpleFramework;
 using TestApp.math;
 
-//D. axis aligned bounding box, an (xmin,ymin), (xmax,ymax) rectangle aligned with the x and y axis. Standard broad phase shortcut
+//axis aligned bounding box, an (xmin,ymin), (xmax,ymax) rectangle aligned with the x and y axis. Standard broad phase shortcut
 namespace TestApp.simulation.collision.aabb
 {
     /// <summary>
