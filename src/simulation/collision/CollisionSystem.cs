@@ -155,10 +155,10 @@ namespace TestApp.simulation.collision{
 			//For each body, query the grids with the AABB of each of its geom features
 			for (int i =0; i<dynamic_bodyList.Count; i++) {
 				Body bod = dynamic_bodyList[i];
-				List<ConvexVert> list = bod.GetCollisionShape().GetConvexVerts();
+				List<ConvexVert> convexVerts = bod.GetCollisionShape().GetConvexVerts();
 				
-				for(int v = 0; v<list.Count; v++) {
-					ConvexVert vert = list[v];
+				for(int v = 0; v<convexVerts.Count; v++) {
+					ConvexVert vert = convexVerts[v];
 					
 					AABB aabb = vert.GetAABB();
 					List<ConvexVert> nearby_verts = convexGrid.GetNearbyFeatures(aabb.xmin,aabb.ymin,aabb.xmax,aabb.ymax);
@@ -180,20 +180,20 @@ namespace TestApp.simulation.collision{
 					}
 				}
 				
-				List<GeometryFeature> list2 = bod.GetCollisionShape().GetNonConvexFeatures();
+				List<GeometryFeature> nonconvexFeatures = bod.GetCollisionShape().GetNonConvexFeatures();
 				
 				// Non-convex features are tested only against convex verts; non-convex vs
 				// non-convex pairs are never generated.
-				for(int v = 0; v<list2.Count; v++) {
-					GeometryFeature vert = list2[v];
+				for(int v = 0; v<nonconvexFeatures.Count; v++) {
+					GeometryFeature feature = nonconvexFeatures[v];
 					
-					AABB aabb = vert.GetAABB();
+					AABB aabb = feature.GetAABB();
 					List<ConvexVert> nearby_verts = convexGrid.GetNearbyFeatures(aabb.xmin,aabb.ymin,aabb.xmax,aabb.ymax);
 					
 					for (int o = 0; o<nearby_verts.Count; o++) {
 						ConvexVert n = nearby_verts[o];
-						if(TestFeaturePair(vert, n)) {
-							dynsys.GenerateCollisionConstraint(vert, n);
+						if(TestFeaturePair(feature, n)) {
+							dynsys.GenerateCollisionConstraint(feature, n);
 						}
 					}
 				}
@@ -306,9 +306,9 @@ namespace TestApp.simulation.collision{
 			List<SweptPoint> list = shape.GetSweptPoints();
 			
 			for(int p = 0; p<list.Count; ++p) {
-				SweptPoint segseg = list[p];
-				AABB aabb = segseg.GetAABB();
-				sweptpointGrid.InsertFeature(aabb.xmin, aabb.ymin, aabb.xmax, aabb.ymax, segseg);
+				SweptPoint point = list[p];
+				AABB aabb = point.GetAABB();
+				sweptpointGrid.InsertFeature(aabb.xmin, aabb.ymin, aabb.xmax, aabb.ymax, point);
 			}
 		}
 		//------------------------------------------------------------------------------------------------------
