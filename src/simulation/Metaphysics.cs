@@ -582,9 +582,9 @@ namespace TestApp.simulation
             // The direction is scaled by 1/men_p_len, which is 1/65. The two directed
             // configurations use (a,b) and its perpendicular (-b,a), so they measure the foot
             // along two orthogonal pelvis axes.
-            vec2 MOAKIT = new vec2(1.0 / men_p_len, 0.0);
-		    ConfigurationOfDOF_Distance_Directed dirAngleFootL_UP = new ConfigurationOfDOF_Distance_Directed(men_lf_t.GetDOF(),men_p.GetDOF(), foot_L_offset.x,foot_L_offset.y, foot_L_bias.x,foot_L_bias.y, MOAKIT.x,MOAKIT.y);
-		    ConfigurationOfDOF_Distance_Directed dirAngleFootL_FWD = new ConfigurationOfDOF_Distance_Directed(men_lf_t.GetDOF(),men_p.GetDOF(), foot_L_offset.x,foot_L_offset.y, foot_L_bias.x,foot_L_bias.y, -MOAKIT.y, MOAKIT.x);
+            vec2 footAxis = new vec2(1.0 / men_p_len, 0.0);
+		    ConfigurationOfDOF_Distance_Directed dirAngleFootL_UP = new ConfigurationOfDOF_Distance_Directed(men_lf_t.GetDOF(),men_p.GetDOF(), foot_L_offset.x,foot_L_offset.y, foot_L_bias.x,foot_L_bias.y, footAxis.x,footAxis.y);
+		    ConfigurationOfDOF_Distance_Directed dirAngleFootL_FWD = new ConfigurationOfDOF_Distance_Directed(men_lf_t.GetDOF(),men_p.GetDOF(), foot_L_offset.x,foot_L_offset.y, foot_L_bias.x,foot_L_bias.y, -footAxis.y, footAxis.x);
 
 		    State1D_Linear sta_gmotor0 = new State1D_Linear(0.0);
 		    // The initial motor states, 0 and 80, match the initial values the controllers get
@@ -678,11 +678,11 @@ namespace TestApp.simulation
 
 
 
-		    vec2 r_MOAKIT = new vec2(1.0 / men_p_len, 0.0);
+		    vec2 r_footAxis = new vec2(1.0 / men_p_len, 0.0);
 
 
-		    ConfigurationOfDOF_Distance_Directed r_dirAngleFootL_UP = new ConfigurationOfDOF_Distance_Directed(men_rf_t.GetDOF(),men_p.GetDOF(), r_foot_L_offset.x,r_foot_L_offset.y, r_foot_L_bias.x,r_foot_L_bias.y, r_MOAKIT.x,r_MOAKIT.y);
-		    ConfigurationOfDOF_Distance_Directed r_dirAngleFootL_FWD = new ConfigurationOfDOF_Distance_Directed(men_rf_t.GetDOF(),men_p.GetDOF(), r_foot_L_offset.x,r_foot_L_offset.y, r_foot_L_bias.x,r_foot_L_bias.y, -r_MOAKIT.y, r_MOAKIT.x);
+		    ConfigurationOfDOF_Distance_Directed r_dirAngleFootL_UP = new ConfigurationOfDOF_Distance_Directed(men_rf_t.GetDOF(),men_p.GetDOF(), r_foot_L_offset.x,r_foot_L_offset.y, r_foot_L_bias.x,r_foot_L_bias.y, r_footAxis.x,r_footAxis.y);
+		    ConfigurationOfDOF_Distance_Directed r_dirAngleFootL_FWD = new ConfigurationOfDOF_Distance_Directed(men_rf_t.GetDOF(),men_p.GetDOF(), r_foot_L_offset.x,r_foot_L_offset.y, r_foot_L_bias.x,r_foot_L_bias.y, -r_footAxis.y, r_footAxis.x);
 		
 
 		
