@@ -29,7 +29,7 @@ namespace TestApp.simulation.collision.collisionshape
 		private List<Lineseg> segList;
 		private List<Vertex_Base> vertList;
 		private List<ConvexVert> convexList;
-		private List<GeometryFeature> concaveList;	// does not include circle geometry
+		private List<GeometryFeature> nonconvexList;	// does not include circle geometry
 		private List<vec2> posList_Local;
 		private List<vec2> posList;
 		private List<vec2> posList_Predicted;
@@ -47,7 +47,7 @@ namespace TestApp.simulation.collision.collisionshape
 			segList = new List<Lineseg>();
 			vertList = new List<Vertex_Base>();
 			convexList = new List<ConvexVert>();
-			concaveList = new List<GeometryFeature>();
+			nonconvexList = new List<GeometryFeature>();
 			posList_Local = new List<vec2>();
 			posList = new List<vec2>();
 			posList_Predicted = new List<vec2>();
@@ -270,7 +270,7 @@ namespace TestApp.simulation.collision.collisionshape
 		{
 			Lineseg ls = new Lineseg();
 			segList.Add(ls);
-            concaveList.Add(ls);
+            nonconvexList.Add(ls);
 			PushFeature(ls);
 			// Segments must be added in index order so that segList[i] matches posList[i].
 			if (segList.Count != i+1)
@@ -326,7 +326,7 @@ namespace TestApp.simulation.collision.collisionshape
 		{
 			ConcaveVert cv = new ConcaveVert(pos,pS,prevseg,nextseg);
 			vertList.Add(cv);
-            concaveList.Add(cv);
+            nonconvexList.Add(cv);
 			PushFeature(cv);
 			// Vertex i must land at vertList[i] because the AABB and drawing loops index vertList
 			// and posList together.
@@ -349,7 +349,7 @@ namespace TestApp.simulation.collision.collisionshape
 		}
 
 		/// <summary>
-		/// Circle verts go into vertList and convexList but not into concaveList, and they have no
+		/// Circle verts go into vertList and convexList but not into nonconvexList, and they have no
 		/// neighbouring segments.
 		/// </summary>
 		private void GenerateCircleVert(vec2 pos, vec2 pS, double r)
@@ -487,7 +487,7 @@ namespace TestApp.simulation.collision.collisionshape
 		}
 		public List<GeometryFeature> GetNonConvexFeatures()
 		{
-			return concaveList;
+			return nonconvexList;
 		}
 
 		public void Draw_AABBs(SimpleRenderer rend)
