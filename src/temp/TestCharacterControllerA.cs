@@ -57,7 +57,7 @@ namespace TestApp.temp {
             double p_xj = self_pos.x;
             double p_yj = self_pos.y;
 
-            if ( input.IsKeyDown( 66 ) ) { //B
+            if ( input.IsKeyDown( System.Windows.Forms.Keys.B ) ) { //B
                 rest_normal_dist = max_normal_dist * 0.3;
             }
             else {
@@ -129,10 +129,10 @@ namespace TestApp.temp {
                 double max_tandist = 3.0;
                 double max_asin_manip = 0.07;
 
-                if ( input.IsKeyDown( 37 ) ) { //left
+                if ( input.IsKeyDown( SimpleInput.VK_LEFT ) ) { //left
                     tandist -= max_tandist;
                 }
-                else if ( input.IsKeyDown( 39 ) ) { //right
+                else if ( input.IsKeyDown( SimpleInput.VK_RIGHT ) ) { //right
                     tandist += max_tandist;
                 }
 

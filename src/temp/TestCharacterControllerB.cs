@@ -127,10 +127,10 @@ namespace TestApp.temp
 					const double worldspace_stop_scale = 3;
 					// Fixed slide limit, unlike controller C, which scales it by surface angle.
 					const double altitude_theta = 0.5;
-					if( input.IsKeyDown(37) ) //left arrow
+					if( input.IsKeyDown(SimpleInput.VK_LEFT) ) //left arrow
 					{
 						motor_speed -= worldspace_stop_scale;
-					} else if( input.IsKeyDown(39) ) //right arrow
+					} else if( input.IsKeyDown(SimpleInput.VK_RIGHT) ) //right arrow
 					{
 						motor_speed += worldspace_stop_scale;
 					}

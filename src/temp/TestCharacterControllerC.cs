@@ -138,10 +138,10 @@ namespace TestApp.temp
 				
 				// 37 and 39 are the Windows virtual-key codes for the left and right arrows. If
 				// both are held, left wins.
-				if( input.IsKeyDown(37) ) //left arrow
+				if( input.IsKeyDown(SimpleInput.VK_LEFT) ) //left arrow
 				{
 					motor_speed -= worldspace_stop_scale;
-				} else if( input.IsKeyDown(39) ) //right arrow
+				} else if( input.IsKeyDown(SimpleInput.VK_RIGHT) ) //right arrow
 				{
 					motor_speed += worldspace_stop_scale;
 				}

@@ -100,11 +100,11 @@ namespace TestApp.temp
                 double tangentStep = 0;
                 double walkSpeed = 3;
                 double tangentLimit = 0.5;
-                if (input.IsKeyDown(37)) //left arrow
+                if (input.IsKeyDown(SimpleInput.VK_LEFT)) //left arrow
                 {
                     tangentStep -= walkSpeed;
                 }
-                else if (input.IsKeyDown(39)) //right arrow
+                else if (input.IsKeyDown(SimpleInput.VK_RIGHT)) //right arrow
                 {
                     tangentStep += walkSpeed;
                 }

@@ -200,7 +200,7 @@ namespace TestApp.temp
                         
                         var d1d2 = new ConfigurationOfDOF_Axial(dof, hitdof, worldframe, ray_ofs.x, ray_ofs.y, ray_targ.x, ray_targ.y, -raydir.x, -raydir.y);
 
-                        if (input.IsKeyPressed(67)) // C
+                        if (input.IsKeyPressed(SimpleInput.VK_C)) // C
                         {
                             //Jump!
                             double cur = d1d2.CalcCurrentState();
@@ -333,11 +333,11 @@ namespace TestApp.temp
         {
             double key_val = 0;
             
-            if (input.IsKeyDown(37)) // left arrow
+            if (input.IsKeyDown(SimpleInput.VK_LEFT)) // left arrow
             {
                 key_val--;
             }
-            if (input.IsKeyDown(39)) // right arrow
+            if (input.IsKeyDown(SimpleInput.VK_RIGHT)) // right arrow
             {
                 key_val++;
             }
@@ -382,11 +382,11 @@ namespace TestApp.temp
         {
             double key_val = 0;
             
-            if (input.IsKeyDown(37)) // left arrow
+            if (input.IsKeyDown(SimpleInput.VK_LEFT)) // left arrow
             {
                 key_val--;
             }
-            if (input.IsKeyDown(39)) // right arrow
+            if (input.IsKeyDown(SimpleInput.VK_RIGHT)) // right arrow
             {
                 key_val++;
             }

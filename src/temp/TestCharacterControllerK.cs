@@ -268,7 +268,7 @@ namespace TestApp.temp
 
 
                         // Key code 67 triggers the jump.
-                        if (input.IsKeyPressed(67))
+                        if (input.IsKeyPressed(SimpleInput.VK_C))
                         {
                             //jump UP from ground
 
