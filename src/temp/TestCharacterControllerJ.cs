@@ -115,7 +115,7 @@ namespace TestApp.temp
             
             var dof = bod.GetDOF();
             var p = dof.GetPos();
-            uint getmesom = bod.GetCollisionShape().GetCollisionGroup();
+            uint coll_group = bod.GetCollisionShape().GetCollisionGroup();
             
             
             // While jumping, keep pushing away from the last surface direction until the ray
@@ -140,11 +140,11 @@ namespace TestApp.temp
             
             // The extra 0.1 gives a closest point found at exactly max_normal_dist a chance to be
             // reported and ray-tested.
-            if (CS.CalculateClosestPointOnInflatedSurface(debug_closest_point, getmesom, p, max_normal_dist + 0.1))
+            if (CS.CalculateClosestPointOnInflatedSurface(debug_closest_point, coll_group, p, max_normal_dist + 0.1))
             {
-                vec2 temp = p.To(debug_closest_point);
-                temp.Normalize();
-                raydir.Copy(temp);
+                vec2 surface_normal = p.To(debug_closest_point);
+                surface_normal.Normalize();
+                raydir.Copy(surface_normal);
                 // raydir points from the body toward the nearest surface; the motor axes use its
                 // negation, or its perpendicular for running.
                 raydir.Scale(-1);
@@ -152,7 +152,7 @@ namespace TestApp.temp
                 var ray_end = raydir.Clone();
                 ray_end.Scale(raylen);
                 
-                QueryResult_Ray rayhit = CS.RayQuery_FirstIntersection(getmesom, p.x, p.y, p.x + ray_end.x, p.y + ray_end.y, raythickness);
+                QueryResult_Ray rayhit = CS.RayQuery_FirstIntersection(coll_group, p.x, p.y, p.x + ray_end.x, p.y + ray_end.y, raythickness);
                 
                 
                 if (rayhit != null && currentState == CharacterStatesJ.Jumping)
@@ -171,7 +171,7 @@ namespace TestApp.temp
                             debug_posList[0].Copy(debug_posList[1]);
                             
                             vec2 dp = dof.GetPos_Vel();
-                            double projected_speed = dp.Dot(temp.Perp());
+                            double projected_speed = dp.Dot(surface_normal.Perp());
                             runspeed_current_normalized = projected_speed / runspeed_max;
                             // On landing, air velocity along the surface tangent seeds the run
                             // speed, so momentum carries over instead of resetting to zero.
@@ -297,8 +297,8 @@ namespace TestApp.temp
                 var d1 = new ConfigurationOfDOF_Axial(dof, worldframe, worldframe, ray_ofs.x, ray_ofs.y, 0, 0, 1, 0);
                 
                 
-                vec2 q2 = dof.GetPos_Vel();
-                double side = q2.x;
+                vec2 vel = dof.GetPos_Vel();
+                double side = vel.x;
                     // Air speed is reread from the actual horizontal velocity each tick, so
                     // collisions in the air are reflected before steering.
                     airspeed_current_normalized = side / airspeed_max;
