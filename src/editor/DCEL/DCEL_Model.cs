@@ -971,7 +971,7 @@ namespace TestApp.editor.DCEL
 
         public void MoveVerts_RotateVertexPositions(List<DCEL_Vertex> vertList, vec2 pivot, double degrees)
         {
-            double radians = degrees * (Math.PI / 180.0);
+            double radians = mathutils.DegToRad(degrees);
             mat22 rotMat = mat22.BuildRotMatrix(radians);
 
             for (int i = 0; i < vertList.Count; ++i)

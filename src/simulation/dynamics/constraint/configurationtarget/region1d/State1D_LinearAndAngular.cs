@@ -97,7 +97,7 @@ namespace TestApp.simulation.dynamics.constraint.configurationtarget.region1d
 		public void ProjectState( double d )
 		{
 			// d is treated as degrees here and converted to radians before it is added.
-			double t = targ + d*(System.Math.PI/180.0);
+			double t = targ + mathutils.DegToRad(d);
 			targ = mathutils.WrapAngle_Pos( t );
 		}
 		
